@@ -1589,12 +1589,12 @@ internal partial class Module1
         }
 
         sbyte* source = ((*(uint*)((nint)((void*)t) + 4 + 20)) >= 16) ?
-            ((sbyte**)t)[1] : ((sbyte*)((nint)((void*)t) + 4));
+            *(sbyte**)((nint)((void*)t) + 4) : ((sbyte*)((nint)((void*)t) + 4));
         int converted = MultiByteToWideChar(65001u, 0u, source, sourceLength, null, 0);
         int count = converted + 1;
         char* buffer = (char*)NewBuffer((uint)(((uint)count <= 2147483647u) ? (count << 1) : (-1)));
         source = ((*(uint*)((nint)((void*)t) + 4 + 20)) >= 16) ?
-            ((sbyte**)t)[1] : ((sbyte*)((nint)((void*)t) + 4));
+            *(sbyte**)((nint)((void*)t) + 4) : ((sbyte*)((nint)((void*)t) + 4));
         MultiByteToWideChar(65001u, 0u, source, sourceLength, buffer, converted);
         buffer[converted] = '\0';
         char* end = buffer;
@@ -1654,12 +1654,12 @@ internal partial class Module1
         }
 
         sbyte* source = ((*(uint*)((nint)((void*)t) + 4 + 20)) >= 16) ?
-            ((sbyte**)t)[1] : ((sbyte*)((nint)((void*)t) + 4));
+            *(sbyte**)((nint)((void*)t) + 4) : ((sbyte*)((nint)((void*)t) + 4));
         int converted = MultiByteToWideChar(0u, 0u, source, sourceLength, null, 0);
         int count = converted + 1;
         char* buffer = (char*)NewBuffer((uint)(((uint)count <= 2147483647u) ? (count << 1) : (-1)));
         source = ((*(uint*)((nint)((void*)t) + 4 + 20)) >= 16) ?
-            ((sbyte**)t)[1] : ((sbyte*)((nint)((void*)t) + 4));
+            *(sbyte**)((nint)((void*)t) + 4) : ((sbyte*)((nint)((void*)t) + 4));
         MultiByteToWideChar(0u, 0u, source, sourceLength, buffer, converted);
         buffer[converted] = '\0';
         char* end = buffer;

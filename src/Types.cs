@@ -1,0 +1,275 @@
+using System;
+using System.Runtime.InteropServices;
+
+// The native classes Module1 reads by byte offset (32-bit layouts, 4-byte pointer fields), and the
+// Windows types it hands to the host. Types that are only pointed at carry their size alone.
+
+[StructLayout(LayoutKind.Sequential, Size = 32)] internal struct StdCString { }         // +0 wstring, +28 GetBuffer's buffer
+[StructLayout(LayoutKind.Sequential, Size = 56)] internal struct TCsvGridW { }          // +0 display text, +28 actual text
+[StructLayout(LayoutKind.Sequential, Size = 16)] internal struct TCsvLineW { }          // vector<TCsvGridW>
+[StructLayout(LayoutKind.Sequential, Size = 40)] internal struct CStringLinePicker { }  // +0 text, +32 line start, +36 read position
+[StructLayout(LayoutKind.Sequential, Size = 28)] internal struct CCsvFileReaderEx { }   // +0 the file's text
+[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct FileObject { }         // +0 handle, +4 open, +8 writing
+[StructLayout(LayoutKind.Sequential, Size = 116)] internal struct CharsetUtf8 { }
+[StructLayout(LayoutKind.Sequential, Size = 116)] internal struct CharsetDefault { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct WideToAscii { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct AsciiToWide { }
+[StructLayout(LayoutKind.Sequential, Size = 56)] internal struct Decoding { }
+[StructLayout(LayoutKind.Sequential, Size = 56)] internal struct Encoding { }           // +0 input, +28 output
+[StructLayout(LayoutKind.Sequential, Size = 1024)] internal struct NAME_VALUE_PAIR { }  // +0 name, +512 value
+[StructLayout(LayoutKind.Sequential, Size = 88)] internal struct TypeFactory { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct MultiContactVcard { }
+[StructLayout(LayoutKind.Sequential, Size = 20)] internal struct MultiContactVcardImpl { }
+[StructLayout(LayoutKind.Sequential, Size = 1876)] internal struct vCardImpl { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct vCardItem { }
+[StructLayout(LayoutKind.Sequential, Size = 148)] internal struct vCardItemImpl { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct vCardDispName { }
+[StructLayout(LayoutKind.Sequential, Size = 376)] internal struct vCardDispNameImpl { }
+[StructLayout(LayoutKind.Sequential, Size = 376)] internal struct vCardAddressImpl { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct vCardOrg { }
+[StructLayout(LayoutKind.Sequential, Size = 236)] internal struct vCardOrgImpl { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct vCardPhoto { }
+[StructLayout(LayoutKind.Sequential, Size = 192)] internal struct vCardPhotoImpl { }
+[StructLayout(LayoutKind.Sequential, Size = 544)] internal struct ImageDisplayWnd { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct et { }                  // gcroot<String^>
+
+internal struct tagSIZE
+{
+    public int cx;
+    public int cy;
+}
+
+internal class CFileUtility
+{
+    internal enum ENCODING_FORMAT
+    {
+        ENCODING_UNKNOWN,
+        ENCODING_UTF8,
+        ENCODING_UTF8N,
+        ENCODING_UTF16LE,
+        ENCODING_UTF16BE,
+        ENCODING_SJIS,
+        ENCODING_EUCJP
+    }
+}
+
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct HWND__ { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct HDC__ { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct HINSTANCE__ { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct HMENU__ { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct HPALETTE__ { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct HRSRC__ { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct HBITMAP__ { }
+[StructLayout(LayoutKind.Sequential, Size = 16)] internal struct _GUID { }
+[StructLayout(LayoutKind.Sequential, Size = 8)] internal struct _FILETIME { }
+[StructLayout(LayoutKind.Sequential, Size = 16)] internal struct _SYSTEMTIME { }
+[StructLayout(LayoutKind.Sequential, Size = 8)] internal struct _EXCEPTION_POINTERS { }
+[StructLayout(LayoutKind.Sequential, Size = 20)] internal struct _OVERLAPPED { }
+[StructLayout(LayoutKind.Sequential, Size = 24)] internal struct _RTL_CRITICAL_SECTION { }
+[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct _SECURITY_ATTRIBUTES { }
+[StructLayout(LayoutKind.Sequential, Size = 3)] internal struct _ITEMIDLIST { }
+[StructLayout(LayoutKind.Sequential, Size = 44)] internal struct _WSANETWORKEVENTS { }
+[StructLayout(LayoutKind.Sequential, Size = 16)] internal struct _s__ThrowInfo { }
+[StructLayout(LayoutKind.Sequential, Size = 16)] internal struct sockaddr { }
+[StructLayout(LayoutKind.Sequential, Size = 44)] internal struct tagBITMAPINFO { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct tagRGBQUAD { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct IMalloc { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct IShellFolder { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct IStream { }
+
+internal struct tagRECT
+{
+    public int left;
+    public int top;
+    public int right;
+    public int bottom;
+}
+
+internal unsafe struct tagPAINTSTRUCT
+{
+    public HDC__* hdc;
+    public int fErase;
+    public tagRECT rcPaint;
+    public int fRestore;
+    public int fIncUpdate;
+    public fixed byte rgbReserved[32];
+}
+
+internal unsafe struct tagWNDCLASSW
+{
+    public uint style;
+    public void* lpfnWndProc;
+    public int cbClsExtra;
+    public int cbWndExtra;
+    public HINSTANCE__* hInstance;
+    public void* hIcon;
+    public void* hCursor;
+    public void* hbrBackground;
+    public char* lpszMenuName;
+    public char* lpszClassName;
+}
+
+internal unsafe struct _browseinfoW
+{
+    public HWND__* hwndOwner;
+    public _ITEMIDLIST* pidlRoot;
+    public char* pszDisplayName;
+    public char* lpszTitle;
+    public uint ulFlags;
+    public void* lpfn;
+    public nint lParam;
+    public int iImage;
+}
+
+namespace std
+{
+    [StructLayout(LayoutKind.Sequential, Size = 28)] internal struct r { }   // wstring
+    [StructLayout(LayoutKind.Sequential, Size = 28)] internal struct q { }   // string
+    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct ap { }  // vector<TCsvGridW>
+    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct dp { }  // vector<vCardImpl*>
+    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct dv { }  // vector<NAME_VALUE_PAIR*>
+    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct dw { }  // vector<wstring>
+    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct ec { }  // vector<vCardItemImpl*>
+    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct ee { }  // vector<vCardAddressImpl*>
+    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct ek { }  // vector<StdCString>
+    [StructLayout(LayoutKind.Sequential, Size = 1)] internal struct aq { }   // their allocators
+    [StructLayout(LayoutKind.Sequential, Size = 1)] internal struct ds { }
+    [StructLayout(LayoutKind.Sequential, Size = 1)] internal struct ea { }
+    [StructLayout(LayoutKind.Sequential, Size = 1)] internal struct dz { }
+    [StructLayout(LayoutKind.Sequential, Size = 1)] internal struct eg { }
+    [StructLayout(LayoutKind.Sequential, Size = 1)] internal struct eh { }
+    [StructLayout(LayoutKind.Sequential, Size = 1)] internal struct eo { }
+    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct el { }   // iterators of vector<StdCString>
+    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct em { }
+    [StructLayout(LayoutKind.Sequential, Size = 1)] internal struct _Container_base0 { }
+    [StructLayout(LayoutKind.Sequential, Size = 1)] internal struct _Nonscalar_ptr_iterator_tag { }
+    [StructLayout(LayoutKind.Sequential, Size = 12)] internal struct exception { }
+}
+
+namespace ATL
+{
+    [StructLayout(LayoutKind.Sequential, Size = 40)]
+    internal struct CImage
+    {
+        [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct CDCCache { }
+    }
+
+    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct CStringData { }  // manager, length, allocated, references
+    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct bl { }            // CSimpleStringT: its characters
+    [StructLayout(LayoutKind.Sequential, Size = 132)] internal struct dr { }
+    [StructLayout(LayoutKind.Sequential, Size = 260)] internal struct en { }
+    [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct CAtlBaseModule { }
+
+    internal class _ATL_SAFE_ALLOCA_IMPL
+    {
+        [StructLayout(LayoutKind.Sequential, Size = 4)]
+        internal struct bm
+        {
+            [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct CAtlSafeAllocBufferNode { }
+        }
+    }
+}
+
+namespace Gdiplus
+{
+    internal enum Status
+    {
+        Ok
+    }
+
+    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct GpImage { }
+    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct GpBitmap { }
+    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct GpGraphics { }
+    [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct Graphics { }     // +0 GpGraphics*, +4 last status
+    [StructLayout(LayoutKind.Sequential, Size = 12)] internal struct Image { }       // +4 GpImage*, +8 last status
+    [StructLayout(LayoutKind.Sequential, Size = 12)] internal struct Bitmap { }
+    [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct ColorPalette { }
+    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct EncoderParameters { }
+    [StructLayout(LayoutKind.Sequential, Size = 76)] internal struct ImageCodecInfo { }
+
+    internal struct Rect
+    {
+        public int X;
+        public int Y;
+        public int Width;
+        public int Height;
+    }
+
+    internal unsafe struct BitmapData
+    {
+        public uint Width;
+        public uint Height;
+        public int Stride;
+        public int PixelFormat;
+        public void* Scan0;
+        public nuint Reserved;
+    }
+
+    internal unsafe struct GdiplusStartupInput
+    {
+        public uint GdiplusVersion;
+        public void* DebugEventCallback;
+        public int SuppressBackgroundThread;
+        public int SuppressExternalCodecs;
+    }
+
+    internal unsafe struct GdiplusStartupOutput
+    {
+        public void* NotificationHook;
+        public void* NotificationUnhook;
+    }
+}
+
+namespace b
+{
+    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct LanguageSupport { }  // +0 gcroot<String^>
+
+    internal class Progress
+    {
+        internal enum State
+        {
+            Uninitialized,
+            Started,
+            Completed
+        }
+    }
+
+    internal class ThisModule
+    {
+    }
+
+    internal class ModuleLoadException : Exception
+    {
+        internal ModuleLoadException(string message, Exception innerException) : base(message, innerException)
+        {
+        }
+    }
+
+    internal class ModuleLoadExceptionHandlerException : ModuleLoadException
+    {
+        internal Exception NestedException;
+
+        internal ModuleLoadExceptionHandlerException(string message, Exception innerException, Exception nestedException)
+            : base(message, innerException)
+        {
+            NestedException = nestedException;
+        }
+    }
+
+    internal class ModuleUninitializer
+    {
+        internal static ModuleUninitializer _ModuleUninitializer = new ModuleUninitializer();
+
+        internal void AddHandler(EventHandler handler)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}
+
+internal enum __enative_startup_state
+{
+    __uninitialized,
+    __initializing,
+    __initialized
+}
