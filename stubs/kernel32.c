@@ -7,6 +7,7 @@
 #include <stdlib.h>
 #include <string.h>
 #include <sys/mman.h>
+#include <unistd.h>
 #include "k32.h"
 
 /* The library keeps pointers in 4-byte fields, so every block it keeps comes from one region mapped
@@ -133,3 +134,14 @@ void *EncodePointer(void *p) { return p; }
 void *DecodePointer(void *p) { return p; }
 void k32_container_base0_destroy(void *p) { (void)p; }
 int32_t InterlockedDecrement(int32_t *p) { return __atomic_sub_fetch(p, 1, __ATOMIC_SEQ_CST); }
+
+int CloseHandle(HANDLE_OBJECT *h)
+{
+    if (h == NULL || (h->kind != HANDLE_FILE && h->kind != HANDLE_EVENT))
+        return 0;
+    if (h->kind == HANDLE_FILE)
+        close(h->value);
+    h->kind = 0;
+    k32_free(h);
+    return 1;
+}

@@ -1,14 +1,30 @@
-using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Security;
 
 namespace Elvidor.Sockets
 {
+    // The Winsock and kernel32 functions EventSocket calls, declared as Module1 declares them.
+    //
     internal static unsafe class NativeMethods
     {
-        internal static void* _exitEvent;
+        internal static void* _exitEvent;   // the exit event every socket shares
 
-        internal static void* WSACreateEvent() { throw new NotImplementedException(); }
-        internal static int WSASetEvent(void* hEvent) { throw new NotImplementedException(); }
-        internal static int closesocket(uint s) { throw new NotImplementedException(); }
-        internal static int CloseHandle(void* hObject) { throw new NotImplementedException(); }
+        [DllImport("kernel32.dll", EntryPoint = "WSACreateEvent", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+        [MethodImpl(MethodImplOptions.Unmanaged)]
+        [SuppressUnmanagedCodeSecurity]
+        internal static extern void* WSACreateEvent();
+        [DllImport("kernel32.dll", EntryPoint = "WSASetEvent", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+        [MethodImpl(MethodImplOptions.Unmanaged)]
+        [SuppressUnmanagedCodeSecurity]
+        internal static extern int WSASetEvent(void* p0);
+        [DllImport("kernel32.dll", EntryPoint = "closesocket", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+        [MethodImpl(MethodImplOptions.Unmanaged)]
+        [SuppressUnmanagedCodeSecurity]
+        internal static extern int closesocket(uint p0);
+        [DllImport("kernel32.dll", EntryPoint = "CloseHandle", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+        [MethodImpl(MethodImplOptions.Unmanaged)]
+        [SuppressUnmanagedCodeSecurity]
+        internal static extern int CloseHandle(void* p0);
     }
 }

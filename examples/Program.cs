@@ -1,0 +1,10 @@
+using System;
+
+// The library's jobs, each in a few lines.
+internal static partial class Program
+{
+    private static void Main()
+    {
+        Socket();
+    }
+}
