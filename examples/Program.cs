@@ -5,6 +5,7 @@ internal static partial class Program
 {
     private static void Main()
     {
+        Csv();
         Socket();
     }
 }

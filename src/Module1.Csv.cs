@@ -1,12 +1,142 @@
 using System;
+using System.Runtime.InteropServices;
 
 // CSV lines and CSV text files.
 internal partial class Module1
 {
     internal static unsafe TCsvLineW* fz;
 
-    internal static unsafe void abf(TCsvLineW* line, char* buffer, int size, bool actual) { throw new NotImplementedException(); }
-    internal static unsafe void abd(TCsvLineW* line, int index, char* text) { throw new NotImplementedException(); }
+    // Makes lpszLineText the current line: columns split at commas, a column in double quotes may
+    // hold commas and doubled quotes. Each column keeps its display text and its actual text.
+    internal static unsafe int LCSV_SetLineText(char* lpszLineText)
+    {
+        if (lpszLineText == null)
+        {
+            return 0;
+        }
+
+        LCSV_Release();
+        TCsvLineW* line = (TCsvLineW*)@new(16u);
+        char* current = lpszLineText;
+        while (true)
+        {
+            char* start = current;
+            TCsvGridW column;
+            GridConstruct(&column);
+            bool quoted = *current == '"';
+            if (quoted)
+            {
+                current++;
+            }
+
+            while (*current != '\0' && (quoted || *current != ','))
+            {
+                if (quoted && *current == '"')
+                {
+                    current++;
+                    if (*current != '"')
+                    {
+                        quoted = false;
+                        continue;
+                    }
+                }
+
+                zq((std.r*)&column, current, 1u);
+                current++;
+            }
+
+            zt((std.r*)((nint)((void*)&column) + 28), start, (uint)(current - start));
+            GridVectorPushBack((std.ap*)line, &column);
+            aax(&column);
+            if (*current == '\0')
+            {
+                break;
+            }
+
+            current++;
+        }
+
+        fz = line;
+        return 1;
+    }
+
+    internal static unsafe void GridConstruct(TCsvGridW* t)
+    {
+        *t = default;
+        *(int*)((nint)((void*)t) + 20) = 7;
+        *(int*)((nint)((void*)t) + 48) = 7;
+    }
+
+    // The texts of the line's columns (their actual texts, as the line writes them, or their display
+    // texts) joined with commas, cut to bufferSize and terminated.
+    internal static unsafe void abf(TCsvLineW* t, char* buffer, int bufferSize, [MarshalAs(UnmanagedType.U1)] bool bActual)
+    {
+        char comma = ',';
+        char end = '\0';
+        std.r line;
+        ConstructWString(&line, &end);
+        for (int i = 0; i < CsvLineColumnCount(t); i++)
+        {
+            if (i > 0)
+            {
+                zq(&line, &comma, 1u);
+            }
+
+            OperatorPlusAssign(&line, (std.r*)(*(int*)t + i * 56 + (bActual ? 28 : 0)));
+        }
+
+        if (bufferSize > 0)
+        {
+            int length = *(int*)((nint)((void*)&line) + 16);
+            length = (length < bufferSize - 1) ? length : (bufferSize - 1);
+            CharTraitsMove(buffer, bbp(&line), (uint)length);
+            buffer[length] = '\0';
+        }
+
+        ResetWString(&line);
+    }
+
+    // Sets the column's display text, and its actual text to the CSV form of it: in double quotes,
+    // quotes doubled, when it holds a comma, a quote or a line break. Empty columns are added up to
+    // intIndex.
+    internal static unsafe void abd(TCsvLineW* t, int intIndex, char* lpszText)
+    {
+        TCsvGridW empty;
+        GridConstruct(&empty);
+        while (CsvLineColumnCount(t) <= intIndex)
+        {
+            GridVectorPushBack((std.ap*)t, &empty);
+        }
+
+        aax(&empty);
+        std.r* column = (std.r*)(*(int*)t + intIndex * 56);
+        std.r* actual = (std.r*)((nint)((void*)column) + 28);
+        AssignWString(column, lpszText);
+        bool special = false;
+        for (char* current = lpszText; *current != '\0'; current++)
+        {
+            special |= *current == ',' || *current == '"' || *current == '\r' || *current == '\n';
+        }
+
+        if (!special)
+        {
+            AssignWString(actual, lpszText);
+            return;
+        }
+
+        char quote = '"';
+        zt(actual, &quote, 1u);
+        for (char* current = lpszText; *current != '\0'; current++)
+        {
+            zq(actual, current, 1u);
+            if (*current == '"')
+            {
+                zq(actual, current, 1u);
+            }
+        }
+
+        zq(actual, &quote, 1u);
+    }
 
     // Reads the whole file at szFilePath into pText, decoded from the encoding DetectEncoding finds,
     // without a byte-order mark. Returns 0 when the file cannot be opened.

@@ -24,6 +24,53 @@ public unsafe class CsvTests
         File.Delete(path);
     }
 
+    static string Column(int index)
+    {
+        char* buffer = stackalloc char[64];
+        return Module1.LCSV_GetColumnText(index, buffer, 64) == 1 ? new string(buffer) : null;
+    }
+
+    static string Line(int size)
+    {
+        char* buffer = stackalloc char[size];
+        return Module1.LCSV_GetLineText(buffer, size) == 1 ? new string(buffer) : null;
+    }
+
+    [Fact]
+    public void ALineWithAQuotedColumnIsReadAndChanged()
+    {
+        fixed (char* line = "id,\"Smith, \"\"J\"\"\",42", text = "4,2") {
+            Assert.Equal(1, Module1.LCSV_SetLineText(line));
+            Assert.Equal(3, Module1.LCSV_GetColumnCount());
+            Assert.Equal("Smith, \"J\"", Column(1));
+            Assert.Equal(1, Module1.LCSV_SetColumnText(2, text));
+            Assert.Equal("4,2", Column(2));
+            Assert.Equal("id,\"Smith, \"\"J\"\"\",\"4,2\"", Line(64));
+        }
+        Module1.LCSV_Release();
+    }
+
+    [Fact]
+    public void EmptyColumnsIndexesNullTextsAndShortBuffers()
+    {
+        fixed (char* line = "a,,b", text = "z") {
+            Assert.Equal(1, Module1.LCSV_SetLineText(line));
+            Assert.Equal(3, Module1.LCSV_GetColumnCount());
+            Assert.Equal("", Column(1));
+            Assert.Null(Column(-1));
+            Assert.Null(Column(3));
+            Assert.Equal(0, Module1.LCSV_SetColumnText(-1, text));
+            Assert.Equal(0, Module1.LCSV_SetColumnText(0, null));
+            Assert.Equal(0, Module1.LCSV_SetLineText(null));
+            Assert.Equal(1, Module1.LCSV_SetColumnText(5, text));
+            Assert.Equal("a,,b,,,z", Line(64));
+            Assert.Equal("a,,", Line(4));
+        }
+        Module1.LCSV_Release();
+        Assert.Equal(0, Module1.LCSV_GetColumnCount());
+        Assert.Null(Line(4));
+    }
+
     [Fact]
     public void FilesAreReadInTheEncodingDetectEncodingFinds()
     {
