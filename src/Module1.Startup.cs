@@ -1,25 +1,132 @@
 using System;
+using System.Runtime.InteropServices;
 
 // The module's start and unload.
 internal partial class Module1
 {
-    internal static bool yn, yt, yp;
-    internal static int yq;
-    internal static uint yx;
-    internal static unsafe delegate*<void>* yy, yz;
+    internal static bool yn;    // the per-process part is started
+    internal static bool yt;    // the native runtime was started by this module
+    internal static bool yp;    // the native part is started
+    internal static int yq;     // the domains this module is started in
+    internal static uint yx;    // the per-process exit list: its room, first and last entry
+    internal static unsafe void* yy, yz;
     internal static __enative_startup_state __native_startup_state;
     internal static uint __native_dllmain_reason = uint.MaxValue, __native_vcclrit_reason = uint.MaxValue;
 
-    internal static bool azc() { throw new NotImplementedException(); }
-    internal static bool azd() { throw new NotImplementedException(); }
-    internal static void azf() { throw new NotImplementedException(); }
-    internal static unsafe void azt(b.LanguageSupport* t) { throw new NotImplementedException(); }
-    internal static void azw() { throw new NotImplementedException(); }
-    internal static void bai(object o) { throw new NotImplementedException(); }
-    internal static object baj() { throw new NotImplementedException(); }
-    internal static void bak() { throw new NotImplementedException(); }
-    internal static unsafe int _atexit_m(delegate*<void> f) { throw new NotImplementedException(); }
-    internal static void _app_exit_callback() { throw new NotImplementedException(); }
-    internal static void _exit_callback() { throw new NotImplementedException(); }
-    internal static void agj() { throw new NotImplementedException(); }
+    // Whether the module has per-process parts to start: its exit list and RegisterAtExit.
+    internal static bool azc()
+    {
+        return true;
+    }
+
+    // Whether the module has native initialisers to run: none, as the native half starts itself.
+    internal static bool azd()
+    {
+        return false;
+    }
+
+    internal static unsafe void azf()
+    {
+        DefaultDomainCallback(null);
+    }
+
+    internal static unsafe void azt(b.LanguageSupport* t)
+    {
+        isDefaultDomain = AppDomain.CurrentDomain.IsDefaultAppDomain();
+        if (NeedsInitialization())
+        {
+            GcRootAssign((et*)t, "The C++ module failed to load during process initialization.\n");
+            perProcessInitState = b.Progress.State.Started;
+            _initatexit_m();
+            RegisterAtExit();
+            yn = true;
+            perProcessInitState = b.Progress.State.Completed;
+        }
+
+        GcRootAssign((et*)t, "The C++ module failed to load during appdomain initialization.\n");
+        perAppDomainInitState = b.Progress.State.Started;
+        _initatexit_app_domain();
+        perAppDomainInitState = b.Progress.State.Completed;
+        if (isDefaultDomain)
+        {
+            InitializeDefaultAppDomain(t);
+        }
+
+        InitializeUninitializer(t);
+        initialized = 1;
+    }
+
+    internal static unsafe void azw()
+    {
+        UninitializeDefaultDomainCallback(null);
+    }
+
+    internal static unsafe void bai(object value)
+    {
+        lockHandle = GCHandle.ToIntPtr(GCHandle.Alloc(value)).ToPointer();
+    }
+
+    internal static object baj()
+    {
+        ValueType handle = GetLockHandle();
+        return (handle != null) ? ((GCHandle)handle).Target : null;
+    }
+
+    internal static unsafe void bak()
+    {
+        ValueType handle = GetLockHandle();
+        if (handle != null)
+        {
+            ((GCHandle)handle).Free();
+            lockHandle = null;
+        }
+    }
+
+    internal static unsafe int _atexit_m(delegate*<void> func)
+    {
+        fixed (uint* size = &yx)
+        {
+            fixed (void** end = &yz, begin = &yy)
+            {
+                return _atexit_helper(func, size, (delegate*<void>**)end, (delegate*<void>**)begin);
+            }
+        }
+    }
+
+    internal static unsafe void _app_exit_callback()
+    {
+        RunExitList(__onexitbegin_app_domain, __onexitend_app_domain);
+        __onexitbegin_app_domain = __onexitend_app_domain = null;
+    }
+
+    internal static unsafe void _exit_callback()
+    {
+        RunExitList(yy, yz);
+        yy = yz = null;
+    }
+
+    // Runs an exit list's callbacks, last first, frees the list and lets go of the lock it held.
+    internal static unsafe void RunExitList(void* onexitbegin, void* onexitend)
+    {
+        void* begin = DecodePointer(onexitbegin);
+        void* end = DecodePointer(onexitend);
+        if (begin == null)
+        {
+            return;
+        }
+
+        while (end > begin)
+        {
+            end = (void*)((nint)end - 4);
+            (*(delegate*<void>*)end)();
+        }
+
+        Marshal.FreeHGlobal(new IntPtr(begin));
+        ReleaseLockRef();
+    }
+
+    internal static unsafe void agj()
+    {
+        LCSV_Release();
+    }
 }

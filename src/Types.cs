@@ -256,13 +256,30 @@ namespace b
         }
     }
 
+    // Keeps the module's unload handlers and runs them, last first, when the domain unloads or the
+    // process exits.
     internal class ModuleUninitializer
     {
         internal static ModuleUninitializer _ModuleUninitializer = new ModuleUninitializer();
+        private readonly System.Collections.Generic.Stack<EventHandler> handlers = new System.Collections.Generic.Stack<EventHandler>();
+
+        private ModuleUninitializer()
+        {
+            AppDomain.CurrentDomain.DomainUnload += Uninitialize;
+            AppDomain.CurrentDomain.ProcessExit += Uninitialize;
+        }
 
         internal void AddHandler(EventHandler handler)
         {
-            throw new NotImplementedException();
+            handlers.Push(handler);
+        }
+
+        private void Uninitialize(object source, EventArgs arguments)
+        {
+            foreach (EventHandler handler in handlers)
+            {
+                handler(source, arguments);
+            }
         }
     }
 }
