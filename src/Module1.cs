@@ -3359,7 +3359,7 @@ internal partial class Module1
         if (window != null)
         {
             uint handle = (uint)(*(int*)window);
-            if (handle != 0 && show)
+            if (handle != 0)
             {
                 ShowWindow((HWND__*)handle, show ? 1 : 0);
             }
