@@ -7,5 +7,6 @@ internal static partial class Program
     {
         Socket();
         ImageWindow();
+        Folder();
     }
 }
