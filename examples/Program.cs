@@ -7,5 +7,7 @@ internal static partial class Program
     {
         Csv();
         Socket();
+        ImageWindow();
+        Folder();
     }
 }

@@ -4,6 +4,7 @@
 #include <errno.h>
 #include <iconv.h>
 #include <stdio.h>
+#include <stdlib.h>
 #include <string.h>
 #include "k32.h"
 
@@ -82,4 +83,15 @@ int WideCharToMultiByte(uint32_t codePage, uint32_t flags, const WCHAR *src, int
     return convert(charset(codePage, name), "UTF-16LE", (const char *)src, (size_t)srcLength * 2, 2,
                    destLength > 0 ? dest : NULL, (size_t)(destLength > 0 ? destLength : 0),
                    defaultChar != NULL ? defaultChar : "?", 1);
+}
+
+char *utf8_path(const WCHAR *path)
+{
+    int length = WideCharToMultiByte(65001, 0, path, -1, NULL, 0, NULL, NULL);
+    char *name = length > 0 ? malloc((size_t)length) : NULL;
+    if (name != NULL && WideCharToMultiByte(65001, 0, path, -1, name, length, NULL, NULL) == 0) {
+        free(name);
+        name = NULL;
+    }
+    return name;
 }

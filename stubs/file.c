@@ -6,20 +6,16 @@
 #include <unistd.h>
 #include "k32.h"
 
-int WideCharToMultiByte(uint32_t codePage, uint32_t flags, const WCHAR *src, int srcLength,
-                        char *dest, int destLength, const char *defaultChar, int *usedDefault);
-
 HANDLE_OBJECT *CreateFileW(const WCHAR *path, uint32_t access, uint32_t share, void *security,
                            uint32_t disposition, uint32_t attributes, void *templateFile)
 {
     static const int creation[] = { 0, O_CREAT | O_EXCL, O_CREAT | O_TRUNC, 0, O_CREAT, O_TRUNC };
-    int length = WideCharToMultiByte(65001, 0, path, -1, NULL, 0, NULL, NULL);
-    char *name = malloc(length > 0 ? length : 1);
+    char *name = utf8_path(path);
     int mode = (access & 0x40000000) ? ((access & 0x80000000) ? O_RDWR : O_WRONLY) : O_RDONLY;
     int fd = -1;
     HANDLE_OBJECT *h;
     (void)share, (void)security, (void)attributes, (void)templateFile;
-    if (length > 0 && WideCharToMultiByte(65001, 0, path, -1, name, length, NULL, NULL) > 0)
+    if (name != NULL)
         fd = open(name, mode | creation[disposition < 6 ? disposition : 0], 0644);
     free(name);
     if (fd < 0 || (h = k32_malloc(sizeof(HANDLE_OBJECT))) == NULL) {
