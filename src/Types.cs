@@ -14,10 +14,10 @@ using System.Runtime.InteropServices;
 [StructLayout(LayoutKind.Sequential, Size = 116)] internal struct CharsetDefault { }
 [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct WideToAscii { }
 [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct AsciiToWide { }
-[StructLayout(LayoutKind.Sequential, Size = 56)] internal struct Decoding { }
+[StructLayout(LayoutKind.Sequential, Size = 56)] internal struct Decoding { }           // +0 input, +28 output
 [StructLayout(LayoutKind.Sequential, Size = 56)] internal struct Encoding { }           // +0 input, +28 output
 [StructLayout(LayoutKind.Sequential, Size = 1024)] internal struct NAME_VALUE_PAIR { }  // +0 name, +512 value
-[StructLayout(LayoutKind.Sequential, Size = 88)] internal struct TypeFactory { }
+[StructLayout(LayoutKind.Sequential, Size = 88)] internal struct TypeFactory { }        // +0 card being read, +28 parameters as written, +84 parsed
 [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct MultiContactVcard { }
 [StructLayout(LayoutKind.Sequential, Size = 20)] internal struct MultiContactVcardImpl { }
 [StructLayout(LayoutKind.Sequential, Size = 1876)] internal struct vCardImpl { }
