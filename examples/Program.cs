@@ -6,5 +6,6 @@ internal static partial class Program
     private static void Main()
     {
         Socket();
+        Vcard();
     }
 }
