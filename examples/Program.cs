@@ -6,8 +6,9 @@ internal static partial class Program
     private static void Main()
     {
         Csv();
-        Socket();
+        Vcard();
         ImageWindow();
         Folder();
+        Socket();
     }
 }
