@@ -216,11 +216,7 @@ namespace Gdiplus
         public int SuppressExternalCodecs;
     }
 
-    internal unsafe struct GdiplusStartupOutput
-    {
-        public void* NotificationHook;
-        public void* NotificationUnhook;
-    }
+    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct GdiplusStartupOutput { }
 }
 
 namespace b
@@ -250,12 +246,9 @@ namespace b
 
     internal class ModuleLoadExceptionHandlerException : ModuleLoadException
     {
-        internal Exception NestedException;
-
         internal ModuleLoadExceptionHandlerException(string message, Exception innerException, Exception nestedException)
             : base(message, innerException)
         {
-            NestedException = nestedException;
         }
     }
 

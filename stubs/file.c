@@ -9,14 +9,13 @@
 HANDLE_OBJECT *CreateFileW(const WCHAR *path, uint32_t access, uint32_t share, void *security,
                            uint32_t disposition, uint32_t attributes, void *templateFile)
 {
-    static const int creation[] = { 0, O_CREAT | O_EXCL, O_CREAT | O_TRUNC, 0, O_CREAT, O_TRUNC };
     char *name = utf8_path(path);
     int mode = (access & 0x40000000) ? ((access & 0x80000000) ? O_RDWR : O_WRONLY) : O_RDONLY;
     int fd = -1;
     HANDLE_OBJECT *h;
     (void)share, (void)security, (void)attributes, (void)templateFile;
     if (name != NULL)
-        fd = open(name, mode | creation[disposition < 6 ? disposition : 0], 0644);
+        fd = open(name, mode | (disposition == 3 ? 0 : O_CREAT), 0644);  /* 3: OPEN_EXISTING */
     free(name);
     if (fd < 0 || (h = k32_malloc(sizeof(HANDLE_OBJECT))) == NULL) {
         SetLastError(2);  /* ERROR_FILE_NOT_FOUND */

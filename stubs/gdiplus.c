@@ -15,7 +15,6 @@ typedef struct { int width, height; uint32_t *bits; } IMAGE;
 typedef struct { uintptr_t hdc; } GRAPHICS;
 typedef struct { uint32_t GdiplusVersion; void *DebugEventCallback; int SuppressBackgroundThread, SuppressExternalCodecs; } STARTUP_INPUT;
 typedef struct { uint32_t Width, Height; int32_t Stride; int32_t PixelFormat; void *Scan0; uintptr_t Reserved; } BITMAP_DATA;
-typedef struct { int32_t X, Y, Width, Height; } RECT_I;
 
 static uint32_t started;
 
@@ -107,32 +106,27 @@ int GdipDisposeImage(IMAGE *image)
     return 0;
 }
 
+/* A new bitmap, its pixels cleared (the library hands in no scan0 of its own). */
 int GdipCreateBitmapFromScan0(int width, int height, int stride, int format, const uint8_t *scan0, IMAGE **result)
 {
+    (void)stride, (void)scan0;
     if (format != ARGB32 || width <= 0 || height <= 0)
         return 2;
-    if ((*result = new_image(width, height)) == NULL)
-        return 3;
-    for (int y = 0; scan0 != NULL && y < height; y++)
-        memcpy((*result)->bits + (size_t)y * width, scan0 + (size_t)y * stride, (size_t)width * 4);
-    return 0;
+    return (*result = new_image(width, height)) != NULL ? 0 : 3;
 }
 
-/* The pixels are handed out in place, so what is written to them is kept without a copy back. */
-int GdipBitmapLockBits(IMAGE *image, const RECT_I *rect, uint32_t flags, int format, BITMAP_DATA *data)
+/* The whole image's pixels (the library locks no smaller rectangle), handed out in place, so what is
+   written to them is kept without a copy back. */
+int GdipBitmapLockBits(IMAGE *image, const void *rect, uint32_t flags, int format, BITMAP_DATA *data)
 {
-    RECT_I all = { 0, 0, image != NULL ? image->width : 0, image != NULL ? image->height : 0 };
-    (void)flags;
-    if (rect == NULL)
-        rect = &all;
-    if (image == NULL || format != ARGB32 || rect->X < 0 || rect->Y < 0 || rect->Width <= 0 || rect->Height <= 0
-        || rect->X + rect->Width > image->width || rect->Y + rect->Height > image->height)
+    (void)rect, (void)flags;
+    if (image == NULL || format != ARGB32)
         return 2;
-    data->Width = rect->Width;
-    data->Height = rect->Height;
+    data->Width = image->width;
+    data->Height = image->height;
     data->Stride = image->width * 4;
     data->PixelFormat = format;
-    data->Scan0 = image->bits + (size_t)rect->Y * image->width + rect->X;
+    data->Scan0 = image->bits;
     return 0;
 }
 
