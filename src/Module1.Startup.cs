@@ -13,6 +13,21 @@ internal partial class Module1
     internal static __enative_startup_state __native_startup_state;
     internal static uint __native_dllmain_reason = uint.MaxValue, __native_vcclrit_reason = uint.MaxValue;
 
+    // The module's start: its language support, on the stack, starts the process and the domain.
+    static unsafe Module1()
+    {
+        b.LanguageSupport languageSupport;
+        LanguageSupportConstruct(&languageSupport);
+        try
+        {
+            LanguageSupportInitialize(&languageSupport);
+        }
+        finally
+        {
+            LanguageSupportDestroy(&languageSupport);
+        }
+    }
+
     // Whether the module has per-process parts to start: its exit list and RegisterAtExit.
     internal static bool azc()
     {
@@ -88,7 +103,7 @@ internal partial class Module1
         {
             fixed (void** end = &yz, begin = &yy)
             {
-                return _atexit_helper(func, size, (delegate*<void>**)end, (delegate*<void>**)begin);
+                return _atexit_helper(func, size, end, begin);
             }
         }
     }

@@ -25,9 +25,9 @@ internal partial class Module1
     [FixedAddressValueType]
     internal static uint __exit_list_size_app_domain;
     [FixedAddressValueType]
-    internal static unsafe delegate*<void>* __onexitbegin_app_domain;
+    internal static unsafe void* __onexitbegin_app_domain;
     [FixedAddressValueType]
-    internal static unsafe delegate*<void>* __onexitend_app_domain;
+    internal static unsafe void* __onexitend_app_domain;
     [FixedAddressValueType]
     internal static unsafe void* lockHandle;
     [FixedAddressValueType]
@@ -3795,7 +3795,7 @@ internal partial class Module1
     }
 
     [SecurityCritical]
-    internal unsafe static int _atexit_helper(delegate*<void> func, uint* __pexit_list_size, delegate*<void>** __ponexitend_e, delegate*<void>** __ponexitbegin_e)
+    internal unsafe static int _atexit_helper(delegate*<void> func, uint* __pexit_list_size, void** __ponexitend_e, void** __ponexitbegin_e)
     {
         bool expected = true;
         delegate*<void> registered = null;
@@ -3810,8 +3810,8 @@ internal partial class Module1
             {
                 try
                 {
-                    delegate*<void>* begin = (delegate*<void>*)DecodePointer(*__ponexitbegin_e);
-                    delegate*<void>* end = (delegate*<void>*)DecodePointer(*__ponexitend_e);
+                    void* begin = (delegate*<void>*)DecodePointer(*__ponexitbegin_e);
+                    void* end = (delegate*<void>*)DecodePointer(*__ponexitend_e);
                     int usedBytes = (int)((nint)((void*)end) - (nint)((void*)begin));
                     if ((uint)(*__pexit_list_size - 1) < ((uint)usedBytes >> 2))
                     {
@@ -3835,7 +3835,7 @@ internal partial class Module1
                         }
                     }
 
-                    *end = func;
+                    *(delegate*<void>*)end = func;
                     end = (delegate*<void>*)((nint)((void*)end) + 4);
                     registered = func;
                     *__ponexitbegin_e = (delegate*<void>*)EncodePointer(begin);

@@ -1,17 +1,24 @@
+using System;
 using Xunit;
 
-public class StartupTests
+// The module's start and unload.
+public unsafe class StartupTests
 {
     [Fact]
-    public void TheLockLivesWhileItHasReferences()
+    public void TheModuleStartsOnceTouchedAndItsUnloadReleasesTheCsvLine()
     {
-        Assert.False(Module1.EnterLock());
-        Assert.True(Module1.InitializeLock());
-        Assert.True(Module1.InitializeLock());
+        Assert.Equal(1, Module1.initialized);
+        Assert.Equal(1, Module1.yq);
+        Assert.Equal(b.Progress.State.Completed, Module1.perProcessInitState);
+        Assert.Equal(b.Progress.State.Completed, Module1.perAppDomainInitState);
+        Assert.True(Module1.yy != null && Module1.__onexitbegin_app_domain != null);
         Assert.Equal(2, Module1.lockRefCount);
-        Module1.ReleaseLockRef();
-        Assert.True(Module1.EnterLock() && Module1.ExitLock());
-        Module1.ReleaseLockRef();
+        fixed (char* line = "a,b") {
+            Assert.Equal(1, Module1.LCSV_SetLineText(line));
+        }
+        Module1.DomainUnload(null, EventArgs.Empty);
+        Assert.Equal(0, Module1.LCSV_GetColumnCount());
+        Assert.True(Module1.yy == null && Module1.__onexitbegin_app_domain == null);
         Assert.False(Module1.LockObjectExists());
         Assert.False(Module1.EnterLock());
     }
