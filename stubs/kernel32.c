@@ -13,7 +13,7 @@
 /* The library keeps pointers in 4-byte fields, so every block it keeps comes from one region mapped
    below 2 GB. Blocks are powers of two with an 8-byte header (size class, size asked for), reused
    through a free list per class, and zero-filled when handed out. */
-#define REGION_SIZE ((size_t)1 << 30)
+#define REGION_SIZE ((size_t)1 << 29)
 static char *region, *top;
 static uint32_t *free_lists[40];
 static pthread_mutex_t heap_lock = PTHREAD_MUTEX_INITIALIZER;
