@@ -3381,7 +3381,12 @@ internal partial class Module1
                 source++;
                 destination++;
             }
-            while (value != '\0');
+            while (value != '\0' && destination < (char*)((nint)((void*)window) + 520));
+            if (value != '\0')
+            {
+                *(char*)((nint)((void*)window) + 4) = '\0';
+            }
+
             PostMessageW((HWND__*)(*(int*)window), 1025u, 0u, 0);
         }
     }
@@ -3828,7 +3833,7 @@ internal partial class Module1
                         }
                         catch (OutOfMemoryException)
                         {
-                            IntPtr reallocated = Marshal.ReAllocHGlobal(new IntPtr(begin), new IntPtr((int)(*__pexit_list_size * 4 + 8)));
+                            IntPtr reallocated = Marshal.ReAllocHGlobal(new IntPtr(begin), new IntPtr((int)(*__pexit_list_size * 4 + 16)));
                             end = (delegate*<void>*)((nint)reallocated.ToPointer() - (nint)((void*)begin) + (nint)((void*)end));
                             begin = (delegate*<void>*)reallocated.ToPointer();
                             *__pexit_list_size = *__pexit_list_size + 4;

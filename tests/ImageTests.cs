@@ -101,7 +101,7 @@ public unsafe class ImageTests
     }
 
     [Fact]
-    public void APathThatIsNoImageLeavesTheWindowEmpty()
+    public void APathThatIsNoImageOrTooLongLeavesTheWindowEmpty()
     {
         HWND__* host = Host(100, 100);
         Module1.WOCreateImageDisplayWnd(host);
@@ -110,7 +110,7 @@ public unsafe class ImageTests
         SetPath(host, bmp);
         string text = Path.GetTempFileName();
         File.WriteAllText(text, "no image here, only text that is long enough to pass for a header");
-        foreach (string path in new[] { text, text + ".missing" }) {
+        foreach (string path in new[] { text, text + ".missing", new string('x', 262) }) {
             SetPath(host, path);
             Assert.Equal(new[] { 0, 0, 0 }, new[] { Field(t, 544), Field(t, 528), Field(t, 532) });
             Assert.Equal(2.5, Zoom(t));
