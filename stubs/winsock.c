@@ -1,5 +1,6 @@
 /* Stand-in for Windows: the Winsock events and sockets the library calls. Not Windows; an event is
-   a handle of the stand-in (manual-reset: once set it stays set), a socket the C library's. */
+   a handle of the stand-in (manual-reset: once set it stays set until reset), a socket the C
+   library's. */
 #include <unistd.h>
 #include "k32.h"
 
@@ -16,6 +17,14 @@ int WSASetEvent(HANDLE_OBJECT *h)
     if (h == NULL || h->kind != HANDLE_EVENT)
         return 0;
     __atomic_store_n(&h->value, 1, __ATOMIC_SEQ_CST);
+    return 1;
+}
+
+int WSAResetEvent(HANDLE_OBJECT *h)
+{
+    if (h == NULL || h->kind != HANDLE_EVENT)
+        return 0;
+    __atomic_store_n(&h->value, 0, __ATOMIC_SEQ_CST);
     return 1;
 }
 

@@ -4,7 +4,7 @@ using Xunit;
 public unsafe class EventSocketTests
 {
     [Fact]
-    public void InitializeCreatesTheExitEventOnceAndCleanupSetsIt()
+    public void InitializeCreatesTheExitEventOnceAndCleanupSetsItUntilTheNextInitialize()
     {
         EventSocket.Initialize();
         void* exitEvent = NativeMethods._exitEvent;
@@ -14,5 +14,7 @@ public unsafe class EventSocketTests
         Assert.Equal(258u, Module1.WSAWaitForMultipleEvents(1, &exitEvent, 0, 0, 0));
         EventSocket.Cleanup();
         Assert.Equal(0u, Module1.WSAWaitForMultipleEvents(1, &exitEvent, 0, 0, 0));
+        EventSocket.Initialize();
+        Assert.Equal(258u, Module1.WSAWaitForMultipleEvents(1, &exitEvent, 0, 0, 0));
     }
 }

@@ -14,9 +14,11 @@ namespace Elvidor.Sockets
         public static void Initialize()
         {
             // The exit event is created only once and shared by every socket; later calls keep the
-            // existing handle.
+            // existing handle and reset it, so that waits block again after Cleanup.
             if (NativeMethods._exitEvent == null) {
                 NativeMethods._exitEvent = NativeMethods.WSACreateEvent();
+            } else {
+                NativeMethods.WSAResetEvent(NativeMethods._exitEvent);
             }
         }
 

@@ -18,6 +18,10 @@ namespace Elvidor.Sockets
         [MethodImpl(MethodImplOptions.Unmanaged)]
         [SuppressUnmanagedCodeSecurity]
         internal static extern int WSASetEvent(void* p0);
+        [DllImport("kernel32.dll", EntryPoint = "WSAResetEvent", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+        [MethodImpl(MethodImplOptions.Unmanaged)]
+        [SuppressUnmanagedCodeSecurity]
+        internal static extern int WSAResetEvent(void* p0);
         [DllImport("kernel32.dll", EntryPoint = "closesocket", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
         [MethodImpl(MethodImplOptions.Unmanaged)]
         [SuppressUnmanagedCodeSecurity]
