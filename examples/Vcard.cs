@@ -30,7 +30,7 @@ internal static partial class Program
                     }
                 }
             }
-            for (int j = 0; j < Module1.CardItemListCount((vCardImpl*)card, (std.ec*)(card + 1844)); j++) {
+            for (int j = 0; j < Module1.CardItemListCount((vCardImpl*)card, (std.ItemVector*)(card + 1844)); j++) {
                 byte* address = (byte*)*(int*)(*(int*)(card + 1844) + 4 * j);
                 Console.WriteLine("  address: " + VcardText(address + 236) + ", " + VcardText(address + 264) + " " +
                     VcardText(address + 320) + ", " + VcardText(address + 348));
@@ -38,5 +38,5 @@ internal static partial class Program
         }
     }
 
-    private static unsafe string VcardText(byte* s) => new string(Module1.bbp((std.r*)s), 0, *(int*)(s + 16));
+    private static unsafe string VcardText(byte* s) => new string(Module1.bbp((std.wstring*)s), 0, *(int*)(s + 16));
 }

@@ -41,12 +41,12 @@ internal partial class Module1
                     }
                 }
 
-                zq((std.r*)&column, current, 1u);
+                zq((std.wstring*)&column, current, 1u);
                 current++;
             }
 
-            zt((std.r*)((nint)((void*)&column) + 28), start, (uint)(current - start));
-            GridVectorPushBack((std.ap*)line, &column);
+            zt((std.wstring*)((nint)((void*)&column) + 28), start, (uint)(current - start));
+            GridVectorPushBack((std.GridVector*)line, &column);
             aax(&column);
             if (*current == '\0')
             {
@@ -73,7 +73,7 @@ internal partial class Module1
     {
         char comma = ',';
         char end = '\0';
-        std.r line;
+        std.wstring line;
         ConstructWString(&line, &end);
         for (int i = 0; i < CsvLineColumnCount(t); i++)
         {
@@ -82,7 +82,7 @@ internal partial class Module1
                 zq(&line, &comma, 1u);
             }
 
-            OperatorPlusAssign(&line, (std.r*)(*(int*)t + i * 56 + (bActual ? 28 : 0)));
+            OperatorPlusAssign(&line, (std.wstring*)(*(int*)t + i * 56 + (bActual ? 28 : 0)));
         }
 
         if (bufferSize > 0)
@@ -105,12 +105,12 @@ internal partial class Module1
         GridConstruct(&empty);
         while (CsvLineColumnCount(t) <= intIndex)
         {
-            GridVectorPushBack((std.ap*)t, &empty);
+            GridVectorPushBack((std.GridVector*)t, &empty);
         }
 
         aax(&empty);
-        std.r* column = (std.r*)(*(int*)t + intIndex * 56);
-        std.r* actual = (std.r*)((nint)((void*)column) + 28);
+        std.wstring* column = (std.wstring*)(*(int*)t + intIndex * 56);
+        std.wstring* actual = (std.wstring*)((nint)((void*)column) + 28);
         AssignWString(column, lpszText);
         bool special = false;
         for (char* current = lpszText; *current != '\0'; current++)
@@ -140,7 +140,7 @@ internal partial class Module1
 
     // Reads the whole file at szFilePath into pText, decoded from the encoding DetectEncoding finds,
     // without a byte-order mark. Returns 0 when the file cannot be opened.
-    internal static unsafe int aby(char* szFilePath, std.r* pText)
+    internal static unsafe int aby(char* szFilePath, std.wstring* pText)
     {
         void* handle = CreateFileW(szFilePath, 2147483648u, 1u, null, 3u, 128u, null);
         if ((nint)handle == -1)
@@ -185,7 +185,7 @@ internal partial class Module1
             CharsetUtf8 charset;
             CharsetConstruct(&charset);
             int skip = (bytes >= 3 && *buffer == 239 && buffer[1] == 187 && buffer[2] == 191) ? 3 : 0;
-            acs((std.q*)((nint)((void*)&charset) + 4), (sbyte*)(buffer + skip), (uint)(bytes - skip));
+            acs((std.@string*)((nint)((void*)&charset) + 4), (sbyte*)(buffer + skip), (uint)(bytes - skip));
             if (format == CFileUtility.ENCODING_FORMAT.ENCODING_UTF8 || format == CFileUtility.ENCODING_FORMAT.ENCODING_UTF8N)
             {
                 Utf8ToWide(&charset);
@@ -195,7 +195,7 @@ internal partial class Module1
                 DefaultToWide((CharsetDefault*)&charset);
             }
 
-            zt(pText, (std.r*)((nint)((void*)&charset) + 88), 0u, uint.MaxValue);
+            zt(pText, (std.wstring*)((nint)((void*)&charset) + 88), 0u, uint.MaxValue);
             CharsetDestroy(&charset);
         }
 
@@ -215,10 +215,10 @@ internal partial class Module1
 
     internal static unsafe void CharsetDestroy(CharsetUtf8* t)
     {
-        StringTidy((std.q*)((nint)((void*)t) + 4));
-        ResetWString((std.r*)((nint)((void*)t) + 32));
-        StringTidy((std.q*)((nint)((void*)t) + 60));
-        ResetWString((std.r*)((nint)((void*)t) + 88));
+        StringTidy((std.@string*)((nint)((void*)t) + 4));
+        ResetWString((std.wstring*)((nint)((void*)t) + 32));
+        StringTidy((std.@string*)((nint)((void*)t) + 60));
+        ResetWString((std.wstring*)((nint)((void*)t) + 88));
     }
 
     // Whether every byte is 7-bit ASCII, which UTF-8 reads as it is.

@@ -16,7 +16,7 @@ internal partial class Module1
     // The module's start: its language support, on the stack, starts the process and the domain.
     static unsafe Module1()
     {
-        b.LanguageSupport languageSupport;
+        CrtImplementationDetails.LanguageSupport languageSupport;
         LanguageSupportConstruct(&languageSupport);
         try
         {
@@ -45,23 +45,23 @@ internal partial class Module1
         DefaultDomainCallback(null);
     }
 
-    internal static unsafe void azt(b.LanguageSupport* t)
+    internal static unsafe void azt(CrtImplementationDetails.LanguageSupport* t)
     {
         isDefaultDomain = AppDomain.CurrentDomain.IsDefaultAppDomain();
         if (NeedsInitialization())
         {
-            GcRootAssign((et*)t, "The C++ module failed to load during process initialization.\n");
-            perProcessInitState = b.Progress.State.Started;
+            GcRootAssign((gcroot*)t, "The C++ module failed to load during process initialization.\n");
+            perProcessInitState = CrtImplementationDetails.Progress.State.Started;
             _initatexit_m();
             RegisterAtExit();
             yn = true;
-            perProcessInitState = b.Progress.State.Completed;
+            perProcessInitState = CrtImplementationDetails.Progress.State.Completed;
         }
 
-        GcRootAssign((et*)t, "The C++ module failed to load during appdomain initialization.\n");
-        perAppDomainInitState = b.Progress.State.Started;
+        GcRootAssign((gcroot*)t, "The C++ module failed to load during appdomain initialization.\n");
+        perAppDomainInitState = CrtImplementationDetails.Progress.State.Started;
         _initatexit_app_domain();
-        perAppDomainInitState = b.Progress.State.Completed;
+        perAppDomainInitState = CrtImplementationDetails.Progress.State.Completed;
         if (isDefaultDomain)
         {
             InitializeDefaultAppDomain(t);

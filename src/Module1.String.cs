@@ -4,13 +4,13 @@ using System.Runtime.InteropServices;
 // std::wstring, std::string, std::vector and ATL string members, as MSVC's library does them.
 internal partial class Module1
 {
-    internal static unsafe char* bbp(std.r* t)
+    internal static unsafe char* bbp(std.wstring* t)
     {
         return ((*(uint*)((nint)((void*)t) + 20)) >= 8) ? ((char**)t)[0] : ((char*)t);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool zw(std.r* t, uint _Newsize, [MarshalAs(UnmanagedType.U1)] bool _Trim)
+    internal static unsafe bool zw(std.wstring* t, uint _Newsize, [MarshalAs(UnmanagedType.U1)] bool _Trim)
     {
         uint size = (uint)(*(int*)((nint)((void*)t) + 16));
         uint capacity = (uint)(*(int*)((nint)((void*)t) + 20));
@@ -55,7 +55,7 @@ internal partial class Module1
         return _Newsize > 0;
     }
 
-    internal static unsafe std.r* zt(std.r* t, std.r* _Right, uint _Roff, uint _Count)
+    internal static unsafe std.wstring* zt(std.wstring* t, std.wstring* _Right, uint _Roff, uint _Count)
     {
         uint size = (uint)(*(int*)((nint)((void*)_Right) + 16));
         if (_Roff > size)
@@ -78,7 +78,7 @@ internal partial class Module1
         return t;
     }
 
-    internal static unsafe std.r* zt(std.r* t, char* _Ptr, uint _Count)
+    internal static unsafe std.wstring* zt(std.wstring* t, char* _Ptr, uint _Count)
     {
         if (WStringInside(t, _Ptr))
         {
@@ -94,7 +94,7 @@ internal partial class Module1
         return t;
     }
 
-    internal static unsafe std.r* zq(std.r* t, std.r* _Right, uint _Roff, uint _Count)
+    internal static unsafe std.wstring* zq(std.wstring* t, std.wstring* _Right, uint _Roff, uint _Count)
     {
         uint size = (uint)(*(int*)((nint)((void*)_Right) + 16));
         if (_Roff > size)
@@ -113,7 +113,7 @@ internal partial class Module1
         return t;
     }
 
-    internal static unsafe std.r* zq(std.r* t, char* _Ptr, uint _Count)
+    internal static unsafe std.wstring* zq(std.wstring* t, char* _Ptr, uint _Count)
     {
         if (WStringInside(t, _Ptr))
         {
@@ -130,7 +130,7 @@ internal partial class Module1
         return t;
     }
 
-    internal static unsafe int adw(std.r* t, uint _Off, uint _N0, char* _Ptr, uint _Count)
+    internal static unsafe int adw(std.wstring* t, uint _Off, uint _N0, char* _Ptr, uint _Count)
     {
         uint size = (uint)(*(int*)((nint)((void*)t) + 16));
         if (_Off > size)
@@ -152,11 +152,11 @@ internal partial class Module1
         return (_N0 < _Count) ? (-1) : ((_N0 == _Count) ? 0 : 1);
     }
 
-    internal static unsafe std.r* adu(std.r* t, uint _Off, uint _N0, char* _Ptr, uint _Count)
+    internal static unsafe std.wstring* adu(std.wstring* t, uint _Off, uint _N0, char* _Ptr, uint _Count)
     {
         if (WStringInside(t, _Ptr))
         {
-            std.r copy;
+            std.wstring copy;
             ConstructWString(&copy, t, (uint)(_Ptr - bbp(t)), _Count);
             adu(t, _Off, _N0, bbp(&copy), (uint)(*(int*)((nint)((void*)&copy) + 16)));
             ResetWString(&copy);
@@ -195,7 +195,7 @@ internal partial class Module1
         return t;
     }
 
-    internal static unsafe std.q* acs(std.q* t, sbyte* _Ptr, uint _Count)
+    internal static unsafe std.@string* acs(std.@string* t, sbyte* _Ptr, uint _Count)
     {
         uint capacity = (uint)(*(int*)((nint)((void*)t) + 20));
         sbyte* data = (capacity >= 16) ? ((sbyte**)t)[0] : ((sbyte*)t);
@@ -224,19 +224,19 @@ internal partial class Module1
         return t;
     }
 
-    internal static unsafe std.q* act(std.q* t, sbyte* _Ptr, uint _Count)
+    internal static unsafe std.@string* act(std.@string* t, sbyte* _Ptr, uint _Count)
     {
         return acs(t, _Ptr, _Count);
     }
 
     internal static unsafe int adg(StdCString* t, char ch, int iStart)
     {
-        return (int)WStringFind((std.r*)t, &ch, (uint)iStart, 1u);
+        return (int)WStringFind((std.wstring*)t, &ch, (uint)iStart, 1u);
     }
 
     internal static unsafe StdCString* adr(StdCString* t)
     {
-        char* data = bbp((std.r*)t);
+        char* data = bbp((std.wstring*)t);
         uint size = (uint)(*(int*)((nint)((void*)t) + 16));
         uint count = 0;
         while (count < size && char.IsWhiteSpace(data[count]))
@@ -244,34 +244,34 @@ internal partial class Module1
             count++;
         }
 
-        zt((std.r*)t, (std.r*)t, count, uint.MaxValue);
+        zt((std.wstring*)t, (std.wstring*)t, count, uint.MaxValue);
         return t;
     }
 
     internal static unsafe StdCString* adq(StdCString* t)
     {
-        char* data = bbp((std.r*)t);
+        char* data = bbp((std.wstring*)t);
         uint size = (uint)(*(int*)((nint)((void*)t) + 16));
         while (size > 0 && char.IsWhiteSpace(data[size - 1]))
         {
             size--;
         }
 
-        SetWStringSize((std.r*)t, size);
+        SetWStringSize((std.wstring*)t, size);
         return t;
     }
 
     internal static unsafe TCsvGridW* aar(TCsvGridW* dest, TCsvGridW* src)
     {
-        ConstructWString((std.r*)dest, (std.r*)src);
-        ConstructWString((std.r*)((nint)((void*)dest) + 28), (std.r*)((nint)((void*)src) + 28));
+        ConstructWString((std.wstring*)dest, (std.wstring*)src);
+        ConstructWString((std.wstring*)((nint)((void*)dest) + 28), (std.wstring*)((nint)((void*)src) + 28));
         return dest;
     }
 
     internal static unsafe void aax(TCsvGridW* t)
     {
-        ResetWString((std.r*)t);
-        ResetWString((std.r*)((nint)((void*)t) + 28));
+        ResetWString((std.wstring*)t);
+        ResetWString((std.wstring*)((nint)((void*)t) + 28));
     }
 
     // The capacity vector's _Reserve grows to so that _Count more elements fit: half as much again,
@@ -296,7 +296,7 @@ internal partial class Module1
         *(int*)((nint)t + 8) = (int)buffer + (int)bytes;
     }
 
-    internal static unsafe void abm(std.ap* t, uint _Count)
+    internal static unsafe void abm(std.GridVector* t, uint _Count)
     {
         uint capacity = VectorGrowTo(t, _Count, 56);
         if (capacity != 0)
@@ -308,7 +308,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void ahe(std.dp* t, uint _Count)
+    internal static unsafe void ahe(std.CardVector* t, uint _Count)
     {
         uint capacity = VectorGrowTo(t, _Count, 4);
         if (capacity != 0)
@@ -320,7 +320,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void aii(std.dv* t, uint _Count)
+    internal static unsafe void aii(std.PairVector* t, uint _Count)
     {
         uint capacity = VectorGrowTo(t, _Count, 4);
         if (capacity != 0)
@@ -328,12 +328,12 @@ internal partial class Module1
             NAME_VALUE_PAIR** buffer = (NAME_VALUE_PAIR**)NewBuffer(capacity * 4);
             NAME_VALUE_PAIR** first = (NAME_VALUE_PAIR**)(*(int*)t);
             NAME_VALUE_PAIR** last = PairVectorUmove(t, first, (NAME_VALUE_PAIR**)(*(int*)((nint)((void*)t) + 4)), buffer);
-            PairAllocatorDeallocate((std.ea*)((nint)((void*)t) + 12), first, 0u);
+            PairAllocatorDeallocate((std.PairAllocator*)((nint)((void*)t) + 12), first, 0u);
             VectorAttach(t, buffer, last, capacity * 4);
         }
     }
 
-    internal static unsafe void aql(std.ec* t, uint _Count)
+    internal static unsafe void aql(std.ItemVector* t, uint _Count)
     {
         uint capacity = VectorGrowTo(t, _Count, 4);
         if (capacity != 0)
@@ -345,7 +345,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void aqm(std.ee* t, uint _Count)
+    internal static unsafe void aqm(std.AddressVector* t, uint _Count)
     {
         uint capacity = VectorGrowTo(t, _Count, 4);
         if (capacity != 0)
@@ -357,7 +357,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void arm(std.ek* t, uint _Count)
+    internal static unsafe void arm(std.CStringVector* t, uint _Count)
     {
         uint capacity = VectorGrowTo(t, _Count, 32);
         if (capacity != 0)
@@ -369,7 +369,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe TCsvGridW* abw(TCsvGridW* _First, TCsvGridW* _Last, TCsvGridW* _Dest, std.aq* _Al, int __unnamed004, std._Nonscalar_ptr_iterator_tag __unnamed005)
+    internal static unsafe TCsvGridW* abw(TCsvGridW* _First, TCsvGridW* _Last, TCsvGridW* _Dest, std.GridAllocator* _Al, int __unnamed004, std._Nonscalar_ptr_iterator_tag __unnamed005)
     {
         for (; _First != _Last; _First++, _Dest++)
         {
@@ -379,7 +379,7 @@ internal partial class Module1
         return _Dest;
     }
 
-    internal static unsafe std.r* aiy(std.r* _First, std.r* _Last, std.r* _Dest, std.dz* _Al, int __unnamed004, std._Nonscalar_ptr_iterator_tag __unnamed005)
+    internal static unsafe std.wstring* aiy(std.wstring* _First, std.wstring* _Last, std.wstring* _Dest, std.WStringAllocator* _Al, int __unnamed004, std._Nonscalar_ptr_iterator_tag __unnamed005)
     {
         for (; _First != _Last; _First++, _Dest++)
         {
@@ -389,7 +389,7 @@ internal partial class Module1
         return _Dest;
     }
 
-    internal static unsafe StdCString* arx(StdCString* _First, StdCString* _Last, StdCString* _Dest, std.eo* _Al, int __unnamed004, std._Nonscalar_ptr_iterator_tag __unnamed005)
+    internal static unsafe StdCString* arx(StdCString* _First, StdCString* _Last, StdCString* _Dest, std.CStringAllocator* _Al, int __unnamed004, std._Nonscalar_ptr_iterator_tag __unnamed005)
     {
         for (; _First != _Last; _First++, _Dest++)
         {
@@ -399,7 +399,7 @@ internal partial class Module1
         return _Dest;
     }
 
-    internal static unsafe void arr(std.eo* _Alval, StdCString* _Pdest, StdCString* _Src)
+    internal static unsafe void arr(std.CStringAllocator* _Alval, StdCString* _Pdest, StdCString* _Src)
     {
         if (_Pdest != null)
         {
@@ -415,16 +415,16 @@ internal partial class Module1
         return CStringAssign(t, x);
     }
 
-    internal static unsafe void arv(StdCString* _First, StdCString* _Last, std.eo* _Al, std._Nonscalar_ptr_iterator_tag __unnamed003)
+    internal static unsafe void arv(StdCString* _First, StdCString* _Last, std.CStringAllocator* _Al, std._Nonscalar_ptr_iterator_tag __unnamed003)
     {
         for (; _First != _Last; _First++)
         {
-            ResetWString((std.r*)_First);
+            ResetWString((std.wstring*)_First);
         }
     }
 
     // CSimpleStringT::Fork: the string's characters, shared with others, get a data block of its own.
-    internal static unsafe void axq(ATL.bl* t, int nLength)
+    internal static unsafe void axq(ATL.CSimpleStringT* t, int nLength)
     {
         ATL.CStringData* data = (ATL.CStringData*)(*(int*)t - 16);
         int oldLength = *(int*)((nint)((void*)data) + 4);
@@ -448,7 +448,7 @@ internal partial class Module1
     }
 
     // CSimpleStringT::Reallocate: the string's own data block grows to hold nLength characters.
-    internal static unsafe void axr(ATL.bl* t, int nLength)
+    internal static unsafe void axr(ATL.CSimpleStringT* t, int nLength)
     {
         ATL.CStringData* data = (ATL.CStringData*)(*(int*)t - 16);
         if (*(int*)((nint)((void*)data) + 8) >= nLength || nLength <= 0)

@@ -9,7 +9,7 @@ using System;
 //   addresses (vector<vCardAddressImpl*>, one for each ADR); +1860 every item of the card in the file's
 //   order, phones (TEL) and e-mails (EMAIL) among them (vector<vCardItemImpl*>, CardListCount).
 // - vCardItemImpl (148): +4 type name, +32 value (decoded), +60 empty, +88 detail: the parameters as
-//   written, +116 empty, +144 the parameters (std.dv*). The parts of N (family, given, additional,
+//   written, +116 empty, +144 the parameters (std.PairVector*). The parts of N (family, given, additional,
 //   prefix, suffix), ADR (post office box, extended, street, locality, region, postal code, country)
 //   and ORG (name, unit) are the value's ';'-separated fields from +180; a photo has +180 its type (the
 //   TYPE parameter's value), +184 its data, +188 the data's size.
@@ -25,7 +25,7 @@ internal partial class Module1
         return t;
     }
 
-    internal static unsafe NAME_VALUE_PAIR* aho(std.dv* t, char* name)
+    internal static unsafe NAME_VALUE_PAIR* aho(std.PairVector* t, char* name)
     {
         for (int* slot = (int*)(*(int*)t); slot != (int*)(*(int*)((nint)((void*)t) + 4)); slot++)
         {
@@ -38,15 +38,15 @@ internal partial class Module1
         return null;
     }
 
-    internal static unsafe NAME_VALUE_PAIR* asj(std.dv* t, char* name)
+    internal static unsafe NAME_VALUE_PAIR* asj(std.PairVector* t, char* name)
     {
         return aho(t, name);
     }
 
     // The parameters as NAME=VALUE;NAME=VALUE, in memory of _wcsdup's that the caller frees.
-    internal static unsafe char* asi(std.dv* t)
+    internal static unsafe char* asi(std.PairVector* t)
     {
-        std.r text = default;
+        std.wstring text = default;
         *(int*)((nint)((void*)&text) + 20) = 7;
         char semicolon = ';', equals = '=';
         for (int* slot = (int*)(*(int*)t); slot != (int*)(*(int*)((nint)((void*)t) + 4)); slot++)
@@ -71,21 +71,21 @@ internal partial class Module1
     internal static unsafe void ahu(TypeFactory* t, vCardItem* item)
     {
         vCardImpl* card = (vCardImpl*)(*(int*)t);
-        ItemVectorPushBack((std.ec*)((nint)((void*)card) + 1860), (vCardItemImpl**)&item);
-        char* name = bbp((std.r*)((nint)((void*)item) + 4));
+        ItemVectorPushBack((std.ItemVector*)((nint)((void*)card) + 1860), (vCardItemImpl**)&item);
+        char* name = bbp((std.wstring*)((nint)((void*)item) + 4));
         string key = new string(name).ToUpperInvariant();
         if (key == "ADR")
         {
             vCardAddressImpl* address = (vCardAddressImpl*)@new(376u);
             *address = default;
-            ase((vCardItemImpl*)address, name, bbp((std.r*)((nint)((void*)item) + 32)), bbp((std.r*)((nint)((void*)item) + 88)));
+            ase((vCardItemImpl*)address, name, bbp((std.wstring*)((nint)((void*)item) + 32)), bbp((std.wstring*)((nint)((void*)item) + 88)));
             for (int offset = 200; offset < 376; offset += 28)
             {
                 *(int*)((nint)((void*)address) + offset) = 7;
             }
 
             ItemSplitValue((vCardItemImpl*)address, 7);
-            AddressVectorPushBack((std.ee*)((nint)((void*)card) + 1844), &address);
+            AddressVectorPushBack((std.AddressVector*)((nint)((void*)card) + 1844), &address);
             return;
         }
 
@@ -102,10 +102,10 @@ internal partial class Module1
         vCardItemImpl* target = (vCardItemImpl*)((nint)((void*)card) + slot);
         for (int offset = 4; offset < 144; offset += 28)
         {
-            zt((std.r*)((nint)((void*)target) + offset), (std.r*)((nint)((void*)item) + offset), 0u, uint.MaxValue);
+            zt((std.wstring*)((nint)((void*)target) + offset), (std.wstring*)((nint)((void*)item) + offset), 0u, uint.MaxValue);
         }
 
-        PairVectorParse((std.dv*)(*(int*)((nint)((void*)target) + 144)), bbp((std.r*)((nint)((void*)target) + 88)));
+        PairVectorParse((std.PairVector*)(*(int*)((nint)((void*)target) + 144)), bbp((std.wstring*)((nint)((void*)target) + 88)));
         if (slot == 152 || slot == 972)
         {
             ItemSplitValue(target, (slot == 152) ? 5 : 2);
@@ -119,7 +119,7 @@ internal partial class Module1
                 if (encoding != null && (*encoding | 32) == 'b')
                 {
                     *(int*)((nint)((void*)target) + 184) =
-                        (int)DecodeBase64((std.r*)((nint)((void*)target) + 32), (uint*)((nint)((void*)target) + 188));
+                        (int)DecodeBase64((std.wstring*)((nint)((void*)target) + 32), (uint*)((nint)((void*)target) + 188));
                 }
 
                 *(int*)((nint)((void*)target) + 180) = (int)ItemGetParam(target, typeName);
@@ -129,16 +129,16 @@ internal partial class Module1
 
     internal static unsafe vCardItemImpl* ase(vCardItemImpl* t, char* typeName, char* value, char* text)
     {
-        ConstructWString((std.r*)((nint)((void*)t) + 4), typeName);
-        ConstructWString((std.r*)((nint)((void*)t) + 32), value);
+        ConstructWString((std.wstring*)((nint)((void*)t) + 4), typeName);
+        ConstructWString((std.wstring*)((nint)((void*)t) + 32), value);
         *(int*)((nint)((void*)t) + 80) = 7;
         *(int*)((nint)((void*)t) + 76) = 0;
         *(short*)((nint)((void*)t) + 60) = 0;
-        ConstructWString((std.r*)((nint)((void*)t) + 88), text);
+        ConstructWString((std.wstring*)((nint)((void*)t) + 88), text);
         *(int*)((nint)((void*)t) + 136) = 7;
         *(int*)((nint)((void*)t) + 132) = 0;
         *(short*)((nint)((void*)t) + 116) = 0;
-        std.dv* pairs = (std.dv*)@new(16u);
+        std.PairVector* pairs = (std.PairVector*)@new(16u);
         *pairs = default;
         PairVectorParse(pairs, text);
         *(int*)((nint)((void*)t) + 144) = (int)pairs;
@@ -155,7 +155,7 @@ internal partial class Module1
         }
 
         char newline = '\n';
-        uint end = WStringFind((std.r*)t, &newline, start, 1u);
+        uint end = WStringFind((std.wstring*)t, &newline, start, 1u);
         if (end == uint.MaxValue)
         {
             end = size;
@@ -163,12 +163,12 @@ internal partial class Module1
 
         *(int*)((nint)((void*)t) + 32) = (int)start;
         *(int*)((nint)((void*)t) + 36) = (int)(end + 1);
-        if (end > start && bbp((std.r*)t)[end - 1] == '\r')
+        if (end > start && bbp((std.wstring*)t)[end - 1] == '\r')
         {
             end--;
         }
 
-        zt((std.r*)line, (std.r*)t, start, end - start);
+        zt((std.wstring*)line, (std.wstring*)t, start, end - start);
         return 1;
     }
 
@@ -198,7 +198,7 @@ internal partial class Module1
             output[count++] = current;
         }
 
-        std.q* decoded = (std.q*)((nint)((void*)t) + 28);
+        std.@string* decoded = (std.@string*)((nint)((void*)t) + 28);
         acs(decoded, (sbyte*)output, count);
         DeleteBuffer(output);
         *buffer = ((*(uint*)((nint)((void*)decoded) + 20)) >= 16) ? ((byte**)decoded)[0] : ((byte*)decoded);
@@ -221,11 +221,11 @@ internal partial class Module1
             }
         }
 
-        acs((std.q*)((nint)((void*)t) + 28), output, count);
+        acs((std.@string*)((nint)((void*)t) + 28), output, count);
         DeleteBuffer(output);
     }
 
-    internal static unsafe byte* DecodeBase64(std.r* text, uint* size)
+    internal static unsafe byte* DecodeBase64(std.wstring* text, uint* size)
     {
         uint length = (uint)(*(int*)((nint)((void*)text) + 16));
         char* data = bbp(text);
@@ -256,7 +256,7 @@ internal partial class Module1
     }
 
     // Parses parameters as written (NAME=VALUE;NAME=VALUE;VALUE) into t, deleting the pairs it held.
-    internal static unsafe void PairVectorParse(std.dv* t, char* text)
+    internal static unsafe void PairVectorParse(std.PairVector* t, char* text)
     {
         for (int* slot = (int*)(*(int*)t); slot != (int*)(*(int*)((nint)((void*)t) + 4)); slot++)
         {
@@ -320,7 +320,7 @@ internal partial class Module1
     // The value's ';'-separated fields into the item's count parts from +180 (the last takes the rest).
     internal static unsafe void ItemSplitValue(vCardItemImpl* t, int count)
     {
-        std.r* value = (std.r*)((nint)((void*)t) + 32);
+        std.wstring* value = (std.wstring*)((nint)((void*)t) + 32);
         uint size = (uint)(*(int*)((nint)((void*)value) + 16));
         uint start = 0;
         char semicolon = ';';
@@ -332,7 +332,7 @@ internal partial class Module1
                 end = size;
             }
 
-            zt((std.r*)((nint)((void*)t) + 180 + index * 28), value, start, end - start);
+            zt((std.wstring*)((nint)((void*)t) + 180 + index * 28), value, start, end - start);
             start = (end < size) ? end + 1 : size;
         }
     }
@@ -367,7 +367,7 @@ internal partial class Module1
     {
         CStringLinePicker picker = default;
         *(int*)((nint)((void*)&picker) + 20) = 7;
-        if (aby(szFilePath, (std.r*)&picker) == 0)
+        if (aby(szFilePath, (std.wstring*)&picker) == 0)
         {
             return 0;
         }
@@ -377,7 +377,7 @@ internal partial class Module1
         *(int*)((nint)((void*)&next) + 20) = 7;
         TypeFactory factory = default;
         *(int*)((nint)((void*)&factory) + 48) = 7;
-        std.dv* pairs = (std.dv*)@new(16u);
+        std.PairVector* pairs = (std.PairVector*)@new(16u);
         *pairs = default;
         *(int*)((nint)((void*)&factory) + 84) = (int)pairs;
         vCardImpl* card = null;
@@ -389,13 +389,13 @@ internal partial class Module1
                 // vCard 3.0 folding: a line that starts with a space or a tab goes on the line before.
                 while (aco(&picker, &next) != 0)
                 {
-                    if (*(int*)((nint)((void*)&next) + 16) == 0 || (*bbp((std.r*)&next) != ' ' && *bbp((std.r*)&next) != '\t'))
+                    if (*(int*)((nint)((void*)&next) + 16) == 0 || (*bbp((std.wstring*)&next) != ' ' && *bbp((std.wstring*)&next) != '\t'))
                     {
                         LinePickerRewind(&picker);
                         break;
                     }
 
-                    zq((std.r*)&line, (std.r*)&next, 1u, uint.MaxValue);
+                    zq((std.wstring*)&line, (std.wstring*)&next, 1u, uint.MaxValue);
                 }
 
                 int colon = adg(&line, ':', 0);
@@ -404,14 +404,14 @@ internal partial class Module1
                     continue;
                 }
 
-                std.r name, value;
-                ConstructWString(&name, (std.r*)&line, 0u, (uint)colon);
-                ConstructWString(&value, (std.r*)&line, (uint)colon + 1, uint.MaxValue);
+                std.wstring name, value;
+                ConstructWString(&name, (std.wstring*)&line, 0u, (uint)colon);
+                ConstructWString(&value, (std.wstring*)&line, (uint)colon + 1, uint.MaxValue);
                 uint parameters = WStringFind(&name, &semicolon, 0u, 1u);
-                SetWStringSize((std.r*)((nint)((void*)&factory) + 28), 0u);
+                SetWStringSize((std.wstring*)((nint)((void*)&factory) + 28), 0u);
                 if (parameters != uint.MaxValue)
                 {
-                    zt((std.r*)((nint)((void*)&factory) + 28), &name, parameters + 1, uint.MaxValue);
+                    zt((std.wstring*)((nint)((void*)&factory) + 28), &name, parameters + 1, uint.MaxValue);
                     SetWStringSize(&name, parameters);
                 }
 
@@ -428,13 +428,13 @@ internal partial class Module1
                 }
                 else if (_wcsicmp(bbp(&name), end) == 0 && card != null)
                 {
-                    CardVectorPushBack((std.dp*)((nint)((void*)t) + 4), &card);
+                    CardVectorPushBack((std.CardVector*)((nint)((void*)t) + 4), &card);
                     card = null;
                     *(int*)&factory = 0;
                 }
                 else if (card != null)
                 {
-                    PairVectorParse(pairs, bbp((std.r*)((nint)((void*)&factory) + 28)));
+                    PairVectorParse(pairs, bbp((std.wstring*)((nint)((void*)&factory) + 28)));
                     char* encoding = TypeFactoryGetParam(&factory, encodingName);
                     if (encoding != null && _wcsicmp(encoding, quotedPrintable) == 0)
                     {
@@ -443,7 +443,7 @@ internal partial class Module1
                             bbp(&value)[*(int*)((nint)((void*)&value) + 16) - 1] == '=' && PickFoldedLine(&picker, &next) != 0)
                         {
                             AppendChars(&value, newline);
-                            OperatorPlusAssign(&value, (std.r*)&next);
+                            OperatorPlusAssign(&value, (std.wstring*)&next);
                         }
 
                         DecodeQuotedPrintable(&factory, &value);
@@ -460,30 +460,30 @@ internal partial class Module1
         PairVectorParse(pairs, &empty);
         delete((void*)(*(int*)pairs));
         delete(pairs);
-        ResetWString((std.r*)((nint)((void*)&factory) + 28));
-        ResetWString((std.r*)&line);
-        ResetWString((std.r*)&next);
-        ResetWString((std.r*)&picker);
+        ResetWString((std.wstring*)((nint)((void*)&factory) + 28));
+        ResetWString((std.wstring*)&line);
+        ResetWString((std.wstring*)&next);
+        ResetWString((std.wstring*)&picker);
         return 1;
     }
 
     // Decodes a quoted-printable value into its bytes and those into text by the factory's CHARSET
     // (UTF-8, else the ANSI code page).
-    internal static unsafe void DecodeQuotedPrintable(TypeFactory* factory, std.r* value)
+    internal static unsafe void DecodeQuotedPrintable(TypeFactory* factory, std.wstring* value)
     {
         Decoding decoding = default;
         *(int*)((nint)((void*)&decoding) + 20) = 15;
         *(int*)((nint)((void*)&decoding) + 48) = 15;
         WideToAscii narrow;
         WideToAsciiConstruct(&narrow, bbp(value), 65001u);
-        acs((std.q*)&decoding, (sbyte*)(*(int*)&narrow), (uint)lstrlenA((sbyte*)(*(int*)&narrow)));
+        acs((std.@string*)&decoding, (sbyte*)(*(int*)&narrow), (uint)lstrlenA((sbyte*)(*(int*)&narrow)));
         WideToAsciiDestroy(&narrow);
         byte* data;
         uint size;
         DecodingGetData(&decoding, &data, &size);
         CharsetUtf8 charset;
         CharsetConstruct(&charset);
-        acs((std.q*)((nint)((void*)&charset) + 4), (sbyte*)data, size);
+        acs((std.@string*)((nint)((void*)&charset) + 4), (sbyte*)data, size);
         fixed (char* charsetName = "CHARSET", utf8 = "UTF-8")
         {
             char* name = TypeFactoryGetParam(factory, charsetName);
@@ -497,9 +497,9 @@ internal partial class Module1
             }
         }
 
-        zt(value, (std.r*)((nint)((void*)&charset) + 88), 0u, uint.MaxValue);
+        zt(value, (std.wstring*)((nint)((void*)&charset) + 88), 0u, uint.MaxValue);
         CharsetDestroy(&charset);
-        StringTidy((std.q*)&decoding);
-        StringTidy((std.q*)((nint)((void*)&decoding) + 28));
+        StringTidy((std.@string*)&decoding);
+        StringTidy((std.@string*)((nint)((void*)&decoding) + 28));
     }
 }

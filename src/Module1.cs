@@ -11,17 +11,17 @@ internal partial class Module1
     [FixedAddressValueType]
     internal static int uninitialized;
     [FixedAddressValueType]
-    internal static b.Progress.State vtablesInitState;
+    internal static CrtImplementationDetails.Progress.State vtablesInitState;
     [FixedAddressValueType]
     internal static bool isDefaultDomain;
     [FixedAddressValueType]
-    internal static b.Progress.State nativeInitState;
+    internal static CrtImplementationDetails.Progress.State nativeInitState;
     [FixedAddressValueType]
     internal static int initialized;
     [FixedAddressValueType]
-    internal static b.Progress.State perProcessInitState;
+    internal static CrtImplementationDetails.Progress.State perProcessInitState;
     [FixedAddressValueType]
-    internal static b.Progress.State perAppDomainInitState;
+    internal static CrtImplementationDetails.Progress.State perAppDomainInitState;
     [FixedAddressValueType]
     internal static uint __exit_list_size_app_domain;
     [FixedAddressValueType]
@@ -664,7 +664,7 @@ internal partial class Module1
     }
 
     [SpecialName]
-    internal static unsafe std.r* ConstructWString(std.r* t, std.r* _Right)
+    internal static unsafe std.wstring* ConstructWString(std.wstring* t, std.wstring* _Right)
     {
         *(int*)((nint)((void*)t) + 20) = 7;
         *(int*)((nint)((void*)t) + 16) = 0;
@@ -673,7 +673,7 @@ internal partial class Module1
         return t;
     }
 
-    internal static unsafe std.r* ConstructWString(std.r* t, char* _Ptr)
+    internal static unsafe std.wstring* ConstructWString(std.wstring* t, char* _Ptr)
     {
         *(int*)((nint)((void*)t) + 20) = 7;
         *(int*)((nint)((void*)t) + 16) = 0;
@@ -693,7 +693,7 @@ internal partial class Module1
         return t;
     }
 
-    internal static unsafe void ResetWString(std.r* t)
+    internal static unsafe void ResetWString(std.wstring* t)
     {
         if ((*(uint*)((nint)((void*)t) + 20)) >= 8)
         {
@@ -705,7 +705,7 @@ internal partial class Module1
         *(short*)t = 0;
     }
 
-    internal static unsafe std.r* AssignWString(std.r* t, char* _Ptr)
+    internal static unsafe std.wstring* AssignWString(std.wstring* t, char* _Ptr)
     {
         char* end = _Ptr;
         if (*(ushort*)_Ptr != 0)
@@ -721,7 +721,7 @@ internal partial class Module1
         return zt(t, _Ptr, length);
     }
 
-    internal static unsafe std.r* AppendChars(std.r* t, char* _Ptr)
+    internal static unsafe std.wstring* AppendChars(std.wstring* t, char* _Ptr)
     {
         char* end = _Ptr;
         if (*(ushort*)_Ptr != 0)
@@ -737,7 +737,7 @@ internal partial class Module1
         return zq(t, _Ptr, length);
     }
 
-    internal static unsafe std.r* MoveAssignWString(std.r* t, std.r* _Right)
+    internal static unsafe std.wstring* MoveAssignWString(std.wstring* t, std.wstring* _Right)
     {
         if ((nint)t != (nint)_Right)
         {
@@ -768,7 +768,7 @@ internal partial class Module1
         return t;
     }
 
-    internal static unsafe void FillWString(std.r* t, uint _Off, uint _Count, [MarshalAs(UnmanagedType.U2)] char _Ch)
+    internal static unsafe void FillWString(std.wstring* t, uint _Off, uint _Count, [MarshalAs(UnmanagedType.U2)] char _Ch)
     {
         if (_Count == 1)
         {
@@ -792,7 +792,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void SetWStringSize(std.r* t, uint _Newsize)
+    internal static unsafe void SetWStringSize(std.wstring* t, uint _Newsize)
     {
         *(int*)((nint)((void*)t) + 16) = (int)_Newsize;
         char* data = ((*(uint*)((nint)((void*)t) + 20)) >= 8) ? ((char**)t)[0] : ((char*)t);
@@ -800,7 +800,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool WStringInside(std.r* t, char* _Ptr)
+    internal static unsafe bool WStringInside(std.wstring* t, char* _Ptr)
     {
         if (_Ptr != null)
         {
@@ -821,17 +821,17 @@ internal partial class Module1
 
     internal static unsafe int CsvReaderOpen(CCsvFileReaderEx* t, char* szFilePath)
     {
-        return (aby(szFilePath, (std.r*)t) != 0) ? 1 : 0;
+        return (aby(szFilePath, (std.wstring*)t) != 0) ? 1 : 0;
     }
 
     internal static unsafe StdCString* CStringAssign(StdCString* t, StdCString* x)
     {
-        zt((std.r*)t, (std.r*)x, 0u, uint.MaxValue);
+        zt((std.wstring*)t, (std.wstring*)x, 0u, uint.MaxValue);
         *(int*)((nint)((void*)t) + 28) = *(int*)((nint)((void*)x) + 28);
         return t;
     }
 
-    internal static unsafe std.r* OperatorPlusAssign(std.r* t, std.r* _Right)
+    internal static unsafe std.wstring* OperatorPlusAssign(std.wstring* t, std.wstring* _Right)
     {
         return zq(t, _Right, 0u, uint.MaxValue);
     }
@@ -862,7 +862,7 @@ internal partial class Module1
 
     internal static unsafe void CsvLineDestroy(TCsvLineW* t)
     {
-        GridVectorTidy((std.ap*)t);
+        GridVectorTidy((std.GridVector*)t);
     }
 
     internal static unsafe int CsvLineColumnCount(TCsvLineW* t)
@@ -882,12 +882,12 @@ internal partial class Module1
             {
                 if (bActual)
                 {
-                    std.r* actual = (std.r*)(first + intIndex * 56 + 28);
+                    std.wstring* actual = (std.wstring*)(first + intIndex * 56 + 28);
                     wcscpy_s(buffer, (uint)bufferSize, (*(uint*)((nint)((void*)actual) + 20) >= 8) ? ((char**)actual)[0] : ((char*)actual));
                     return true;
                 }
 
-                std.r* display = (std.r*)(intIndex * 56 + first);
+                std.wstring* display = (std.wstring*)(intIndex * 56 + first);
                 wcscpy_s(buffer, (uint)bufferSize, (*(uint*)((nint)((void*)display) + 20) >= 8) ? ((char**)display)[0] : ((char*)display));
                 return true;
             }
@@ -896,7 +896,7 @@ internal partial class Module1
         return false;
     }
 
-    internal static unsafe std.r* ConstructWString(std.r* t, std.r* _Right, uint _Roff, uint _Count)
+    internal static unsafe std.wstring* ConstructWString(std.wstring* t, std.wstring* _Right, uint _Roff, uint _Count)
     {
         *(int*)((nint)((void*)t) + 20) = 7;
         *(int*)((nint)((void*)t) + 16) = 0;
@@ -905,14 +905,14 @@ internal partial class Module1
         return t;
     }
 
-    internal static unsafe uint WStringFind(std.r* t, std.r* _Right, uint _Off)
+    internal static unsafe uint WStringFind(std.wstring* t, std.wstring* _Right, uint _Off)
     {
         uint length = (uint)(*(int*)((nint)((void*)_Right) + 16));
         char* data = (*(uint*)((nint)((void*)_Right) + 20) >= 8) ? ((char**)_Right)[0] : ((char*)_Right);
         return WStringFind(t, data, _Off, length);
     }
 
-    internal static unsafe void GridVectorPushBack(std.ap* t, TCsvGridW* _Val)
+    internal static unsafe void GridVectorPushBack(std.GridVector* t, TCsvGridW* _Val)
     {
         uint last = (uint)(*(int*)((nint)((void*)t) + 4));
         bool inside = ((nuint)_Val < last) && ((uint)(*(int*)t) <= (nuint)_Val);
@@ -983,12 +983,12 @@ internal partial class Module1
         *(int*)((nint)((void*)t) + 4) = (*(int*)((nint)((void*)t) + 4)) + 56;
     }
 
-    internal static unsafe void GridVectorDestroy(std.ap* t)
+    internal static unsafe void GridVectorDestroy(std.GridVector* t)
     {
         GridVectorTidy(t);
     }
 
-    internal static unsafe uint WStringFind(std.r* t, char* _Ptr, uint _Off, uint _Count)
+    internal static unsafe uint WStringFind(std.wstring* t, char* _Ptr, uint _Off, uint _Count)
     {
         if ((_Count == 0) && (_Off <= (uint)(*(int*)((nint)((void*)t) + 16))))
         {
@@ -1047,7 +1047,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void GridVectorTidy(std.ap* t)
+    internal static unsafe void GridVectorTidy(std.GridVector* t)
     {
         if (*(int*)t != 0)
         {
@@ -1073,12 +1073,12 @@ internal partial class Module1
         *(int*)((nint)((void*)t) + 8) = 0;
     }
 
-    internal static unsafe void GridAllocatorDeallocate(std.aq* t, TCsvGridW* _Ptr, uint __unnamed001)
+    internal static unsafe void GridAllocatorDeallocate(std.GridAllocator* t, TCsvGridW* _Ptr, uint __unnamed001)
     {
         delete((void*)_Ptr);
     }
 
-    internal static unsafe void GridAllocatorConstruct(std.aq* _Alval, TCsvGridW* _Pdest, TCsvGridW* _Src)
+    internal static unsafe void GridAllocatorConstruct(std.GridAllocator* _Alval, TCsvGridW* _Pdest, TCsvGridW* _Src)
     {
         TCsvGridW* allocated = _Pdest;
         bool constructed = false;
@@ -1103,12 +1103,12 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe TCsvGridW* GridVectorUmove(std.ap* t, TCsvGridW* _First, TCsvGridW* _Last, TCsvGridW* _Ptr)
+    internal static unsafe TCsvGridW* GridVectorUmove(std.GridVector* t, TCsvGridW* _First, TCsvGridW* _Last, TCsvGridW* _Ptr)
     {
-        return abw(_First, _Last, _Ptr, (std.aq*)((nint)((void*)t) + 12), 0, default(std._Nonscalar_ptr_iterator_tag));
+        return abw(_First, _Last, _Ptr, (std.GridAllocator*)((nint)((void*)t) + 12), 0, default(std._Nonscalar_ptr_iterator_tag));
     }
 
-    internal static unsafe std.r* OperatorPlusAssign(std.r* t, char* _Ptr)
+    internal static unsafe std.wstring* OperatorPlusAssign(std.wstring* t, char* _Ptr)
     {
         char* end = _Ptr;
         if (*(ushort*)_Ptr != 0)
@@ -1124,7 +1124,7 @@ internal partial class Module1
         return zq(t, _Ptr, length);
     }
 
-    internal static unsafe void WStringReserve(std.r* t, uint _Newcap)
+    internal static unsafe void WStringReserve(std.wstring* t, uint _Newcap)
     {
         uint size = (uint)(*(int*)((nint)((void*)t) + 16));
         if (size <= _Newcap && (*(uint*)((nint)((void*)t) + 20)) != _Newcap)
@@ -1145,8 +1145,8 @@ internal partial class Module1
         {
             do
             {
-                zt((std.r*)_Dest, (std.r*)_First, 0u, uint.MaxValue);
-                zt((std.r*)((nint)((void*)_Dest) + 28), (std.r*)((nint)((void*)_First) + 28), 0u, uint.MaxValue);
+                zt((std.wstring*)_Dest, (std.wstring*)_First, 0u, uint.MaxValue);
+                zt((std.wstring*)((nint)((void*)_Dest) + 28), (std.wstring*)((nint)((void*)_First) + 28), 0u, uint.MaxValue);
                 _Dest = (TCsvGridW*)((nint)((void*)_Dest) + 56);
                 _First = (TCsvGridW*)((nint)((void*)_First) + 56);
             }
@@ -1338,7 +1338,7 @@ internal partial class Module1
         *(int*)((nint)((void*)t) + 36) = *(int*)((nint)((void*)t) + 32);
     }
 
-    internal static unsafe void StringTidy(std.q* t)
+    internal static unsafe void StringTidy(std.@string* t)
     {
         if ((*(uint*)((nint)((void*)t) + 20)) >= 16U)
         {
@@ -1350,7 +1350,7 @@ internal partial class Module1
         *(sbyte*)t = 0;
     }
 
-    internal static unsafe std.q* StringAssign(std.q* t, sbyte* _Ptr)
+    internal static unsafe std.@string* StringAssign(std.@string* t, sbyte* _Ptr)
     {
         sbyte* end = _Ptr;
         if (*_Ptr != 0)
@@ -1367,7 +1367,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool StringInside(std.q* t, sbyte* _Ptr)
+    internal static unsafe bool StringInside(std.@string* t, sbyte* _Ptr)
     {
         if (_Ptr != null)
         {
@@ -1399,7 +1399,7 @@ internal partial class Module1
         }
 
         uint length = (uint)((int)((nint)((void*)end) - (nint)((void*)psz)) >> 1);
-        return adw((std.r*)t, 0u, (uint)(*(int*)((nint)((void*)t) + 16)), psz, length);
+        return adw((std.wstring*)t, 0u, (uint)(*(int*)((nint)((void*)t) + 16)), psz, length);
     }
 
     internal static unsafe int CStringFind(StdCString* t, char* pszSub, int iStart)
@@ -1415,7 +1415,7 @@ internal partial class Module1
         }
 
         uint length = (uint)((int)((nint)((void*)end) - (nint)((void*)pszSub)) >> 1);
-        return (int)WStringFind((std.r*)t, pszSub, (uint)iStart, length);
+        return (int)WStringFind((std.wstring*)t, pszSub, (uint)iStart, length);
     }
 
     internal static unsafe int CStringLength(StdCString* t)
@@ -1467,13 +1467,13 @@ internal partial class Module1
             }
 
             uint searchLength = (uint)((int)((nint)((void*)searchEnd) - (nint)((void*)pszOld)) >> 1);
-            int position = (int)WStringFind((std.r*)t, pszOld, 0u, searchLength);
+            int position = (int)WStringFind((std.wstring*)t, pszOld, 0u, searchLength);
             if (position >= 0)
             {
                 do
                 {
                     count++;
-                    WStringReplace((std.r*)t, (uint)position, (uint)oldLength, pszNew);
+                    WStringReplace((std.wstring*)t, (uint)position, (uint)oldLength, pszNew);
                     char* nextEnd = pszOld;
                     if (*(ushort*)pszOld != 0)
                     {
@@ -1485,7 +1485,7 @@ internal partial class Module1
                     }
 
                     uint nextLength = (uint)((int)((nint)((void*)nextEnd) - (nint)((void*)pszOld)) >> 1);
-                    position = (int)WStringFind((std.r*)t, pszOld, (uint)(position + newLength), nextLength);
+                    position = (int)WStringFind((std.wstring*)t, pszOld, (uint)(position + newLength), nextLength);
                 }
                 while (position >= 0);
             }
@@ -1511,7 +1511,7 @@ internal partial class Module1
         return (char*)(*(int*)((nint)((void*)t) + 28));
     }
 
-    internal static unsafe std.r* WStringReplace(std.r* t, uint _Off, uint _N0, char* _Ptr)
+    internal static unsafe std.wstring* WStringReplace(std.wstring* t, uint _Off, uint _N0, char* _Ptr)
     {
         char* end = _Ptr;
         if (*(ushort*)_Ptr != 0)
@@ -1527,7 +1527,7 @@ internal partial class Module1
         return adu(t, _Off, _N0, _Ptr, length);
     }
 
-    internal static unsafe uint WStringReverseFind(std.r* t, char* _Ptr, uint _Off, uint _Count)
+    internal static unsafe uint WStringReverseFind(std.wstring* t, char* _Ptr, uint _Off, uint _Count)
     {
         if (_Count == 0)
         {
@@ -1608,7 +1608,7 @@ internal partial class Module1
         }
 
         uint length = (uint)((int)((nint)((void*)end) - (nint)((void*)buffer)) >> 1);
-        zt((std.r*)((nint)((void*)t) + 88), buffer, length);
+        zt((std.wstring*)((nint)((void*)t) + 88), buffer, length);
         DeleteBuffer(buffer);
         return converted;
     }
@@ -1640,7 +1640,7 @@ internal partial class Module1
         }
 
         int length = (int)(end - buffer);
-        act((std.q*)((nint)((void*)t) + 60), buffer, (uint)length);
+        act((std.@string*)((nint)((void*)t) + 60), buffer, (uint)length);
         DeleteBuffer(buffer);
         return converted;
     }
@@ -1673,7 +1673,7 @@ internal partial class Module1
         }
 
         uint length = (uint)((int)((nint)((void*)end) - (nint)((void*)buffer)) >> 1);
-        zt((std.r*)((nint)((void*)t) + 88), buffer, length);
+        zt((std.wstring*)((nint)((void*)t) + 88), buffer, length);
         DeleteBuffer(buffer);
         return converted;
     }
@@ -1705,7 +1705,7 @@ internal partial class Module1
         }
 
         int length = (int)(end - buffer);
-        act((std.q*)((nint)((void*)t) + 60), buffer, (uint)length);
+        act((std.@string*)((nint)((void*)t) + 60), buffer, (uint)length);
         DeleteBuffer(buffer);
         return converted;
     }
@@ -1868,7 +1868,7 @@ internal partial class Module1
         return (*(int*)((nint)((void*)t) + 4 + 4) - *(int*)((nint)((void*)t) + 4)) >> 2;
     }
 
-    internal static unsafe void CardVectorTidy(std.dp* t)
+    internal static unsafe void CardVectorTidy(std.CardVector* t)
     {
         if (*(int*)t != 0)
         {
@@ -1881,7 +1881,7 @@ internal partial class Module1
         *(int*)((nint)((void*)t) + 8) = 0;
     }
 
-    internal static unsafe void CardVectorPushBack(std.dp* t, vCardImpl** _Val)
+    internal static unsafe void CardVectorPushBack(std.CardVector* t, vCardImpl** _Val)
     {
         uint last = (uint)(*(int*)((nint)((void*)t) + 4));
         bool inside = ((nuint)_Val < last) && ((uint)(*(int*)t) <= (nuint)_Val);
@@ -1952,7 +1952,7 @@ internal partial class Module1
         *(int*)((nint)((void*)t) + 4) = (*(int*)((nint)((void*)t) + 4)) + 4;
     }
 
-    internal static unsafe void WideToMultiBufferDestroy(ATL.dr* t)
+    internal static unsafe void WideToMultiBufferDestroy(ATL.CW2AEX* t)
     {
         sbyte* buffer = *(sbyte**)t;
         if ((nint)buffer != (nint)t + 4)
@@ -1961,7 +1961,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void WideToMultiBufferInit(ATL.dr* t, char* psz, uint nConvertCodePage)
+    internal static unsafe void WideToMultiBufferInit(ATL.CW2AEX* t, char* psz, uint nConvertCodePage)
     {
         if (psz == null)
         {
@@ -1990,7 +1990,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void CardAllocatorDeallocate(std.ds* t, vCardImpl** _Ptr, uint __unnamed001)
+    internal static unsafe void CardAllocatorDeallocate(std.CardAllocator* t, vCardImpl** _Ptr, uint __unnamed001)
     {
         delete((void*)_Ptr);
     }
@@ -2046,7 +2046,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe vCardImpl** CardVectorUmove(std.dp* t, vCardImpl** _First, vCardImpl** _Last, vCardImpl** _Ptr)
+    internal static unsafe vCardImpl** CardVectorUmove(std.CardVector* t, vCardImpl** _First, vCardImpl** _Last, vCardImpl** _Ptr)
     {
         uint bytes = (uint)(int)((((nint)_Last - (nint)_First) >> 2) * 4);
         return (vCardImpl**)((nint)memmove(_Ptr, _First, bytes) + (int)bytes);
@@ -2059,14 +2059,14 @@ internal partial class Module1
             return 0;
         }
 
-        return (aho((std.dv*)(*(int*)((nint)((void*)t) + 84)), keyName) != null) ? 1 : 0;
+        return (aho((std.PairVector*)(*(int*)((nint)((void*)t) + 84)), keyName) != null) ? 1 : 0;
     }
 
     internal static unsafe char* TypeFactoryGetParam(TypeFactory* t, char* keyName)
     {
         if (keyName != null)
         {
-            NAME_VALUE_PAIR* pair = aho((std.dv*)(*(int*)((nint)((void*)t) + 84)), keyName);
+            NAME_VALUE_PAIR* pair = aho((std.PairVector*)(*(int*)((nint)((void*)t) + 84)), keyName);
             if (pair != null)
             {
                 return (char*)((nint)((void*)pair) + 512);
@@ -2085,7 +2085,7 @@ internal partial class Module1
         {
             if (allocated != null)
             {
-                std.r* factoryString = (std.r*)((nint)((void*)t) + 28);
+                std.wstring* factoryString = (std.wstring*)((nint)((void*)t) + 28);
                 char* text = (*(uint*)((nint)((void*)factoryString) + 20) >= 8) ?
                     ((char**)factoryString)[0] : ((char*)factoryString);
                 item = ase(allocated, pTypeName, decodedValue, text);
@@ -2109,17 +2109,17 @@ internal partial class Module1
         return item;
     }
 
-    internal static unsafe void WStringVectorDestroy(std.dw* t)
+    internal static unsafe void WStringVectorDestroy(std.WStringVector* t)
     {
         WStringVectorTidy(t);
     }
 
-    internal static unsafe std.r* WStringVectorAt(std.dw* t, uint _Pos)
+    internal static unsafe std.wstring* WStringVectorAt(std.WStringVector* t, uint _Pos)
     {
-        return (std.r*)((int)(_Pos * 28) + (*(int*)t));
+        return (std.wstring*)((int)(_Pos * 28) + (*(int*)t));
     }
 
-    internal static unsafe void PairVectorPushBack(std.dv* t, NAME_VALUE_PAIR** _Val)
+    internal static unsafe void PairVectorPushBack(std.PairVector* t, NAME_VALUE_PAIR** _Val)
     {
         uint last = (uint)(*(int*)((nint)((void*)t) + 4));
         bool inside = ((nuint)_Val < last) && ((uint)(*(int*)t) <= (nuint)_Val);
@@ -2191,14 +2191,14 @@ internal partial class Module1
         *(int*)((nint)((void*)t) + 4) = (*(int*)((nint)((void*)t) + 4) + 4);
     }
 
-    internal static unsafe void WStringVectorTidy(std.dw* t)
+    internal static unsafe void WStringVectorTidy(std.WStringVector* t)
     {
         if (*(int*)t != 0)
         {
             ContainerBaseDestruct((std._Container_base0*)t);
-            std.r* current;
-            std.r* last = (std.r*)(*(int*)((nint)((void*)t) + 4));
-            current = (std.r*)(*(int*)t);
+            std.wstring* current;
+            std.wstring* last = (std.wstring*)(*(int*)((nint)((void*)t) + 4));
+            current = (std.wstring*)(*(int*)t);
             if ((nint)current != (nint)last)
             {
                 do
@@ -2211,7 +2211,7 @@ internal partial class Module1
                     *(int*)((nint)((void*)current) + 20) = 7;
                     *(int*)((nint)((void*)current) + 16) = 0;
                     *(short*)current = 0;
-                    current = (std.r*)((nint)((void*)current) + 28);
+                    current = (std.wstring*)((nint)((void*)current) + 28);
                 }
                 while ((nint)current != (nint)last);
             }
@@ -2224,9 +2224,9 @@ internal partial class Module1
         *(int*)((nint)((void*)t) + 8) = 0;
     }
 
-    internal static unsafe void WStringVectorDestroyRange(std.dw* t, std.r* _First, std.r* _Last)
+    internal static unsafe void WStringVectorDestroyRange(std.WStringVector* t, std.wstring* _First, std.wstring* _Last)
     {
-        std.r* current = _First;
+        std.wstring* current = _First;
         if ((nint)_First != (nint)_Last)
         {
             do
@@ -2239,24 +2239,24 @@ internal partial class Module1
                 *(int*)((nint)((void*)current) + 20) = 7;
                 *(int*)((nint)((void*)current) + 16) = 0;
                 *(short*)current = 0;
-                current = (std.r*)((nint)((void*)current) + 28);
+                current = (std.wstring*)((nint)((void*)current) + 28);
             }
             while ((nint)current != (nint)((void*)_Last));
         }
     }
 
-    internal static unsafe void WStringAllocatorDeallocate(std.dz* t, std.r* _Ptr, uint __unnamed001)
+    internal static unsafe void WStringAllocatorDeallocate(std.WStringAllocator* t, std.wstring* _Ptr, uint __unnamed001)
     {
         delete((void*)_Ptr);
     }
 
-    internal static unsafe void PairAllocatorDeallocate(std.ea* t, NAME_VALUE_PAIR** _Ptr, uint __unnamed001)
+    internal static unsafe void PairAllocatorDeallocate(std.PairAllocator* t, NAME_VALUE_PAIR** _Ptr, uint __unnamed001)
     {
         delete((void*)_Ptr);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool WStringEquals(std.r* _Left, char* _Right)
+    internal static unsafe bool WStringEquals(std.wstring* _Left, char* _Right)
     {
         char* end = _Right;
         if (*(ushort*)_Right != 0)
@@ -2272,22 +2272,22 @@ internal partial class Module1
         return adw(_Left, 0u, (uint)(*(int*)((nint)((void*)_Left) + 16)), _Right, length) == 0;
     }
 
-    internal static unsafe NAME_VALUE_PAIR** PairVectorUmove(std.dv* t, NAME_VALUE_PAIR** _First,
+    internal static unsafe NAME_VALUE_PAIR** PairVectorUmove(std.PairVector* t, NAME_VALUE_PAIR** _First,
         NAME_VALUE_PAIR** _Last, NAME_VALUE_PAIR** _Ptr)
     {
         uint bytes = (uint)(int)((((nint)_Last - (nint)_First) >> 2) * 4);
         return (NAME_VALUE_PAIR**)((nint)memmove(_Ptr, _First, bytes) + (int)bytes);
     }
 
-    internal static unsafe std.r* WStringVectorUmove(std.dw* t, std.r* _First, std.r* _Last, std.r* _Ptr)
+    internal static unsafe std.wstring* WStringVectorUmove(std.WStringVector* t, std.wstring* _First, std.wstring* _Last, std.wstring* _Ptr)
     {
-        return aiy(_First, _Last, _Ptr, (std.dz*)((nint)((void*)t) + 12), 0,
+        return aiy(_First, _Last, _Ptr, (std.WStringAllocator*)((nint)((void*)t) + 12), 0,
             default(std._Nonscalar_ptr_iterator_tag));
     }
 
-    internal static unsafe void WStringAllocatorConstruct(std.dz* _Alval, std.r* _Pdest, std.r* _Src)
+    internal static unsafe void WStringAllocatorConstruct(std.WStringAllocator* _Alval, std.wstring* _Pdest, std.wstring* _Src)
     {
-        std.r* allocated = _Pdest;
+        std.wstring* allocated = _Pdest;
         bool constructed = false;
         try
         {
@@ -2313,7 +2313,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void WStringAllocatorDestroy(std.dz* _Alval, std.r* _Pdest)
+    internal static unsafe void WStringAllocatorDestroy(std.WStringAllocator* _Alval, std.wstring* _Pdest)
     {
         if ((*(uint*)((nint)((void*)_Pdest) + 20)) >= 8)
         {
@@ -2500,12 +2500,12 @@ internal partial class Module1
         return (*(int*)((nint)((void*)t) + 1860 + 4) - *(int*)((nint)((void*)t) + 1860)) >> 2;
     }
 
-    internal static unsafe int CardItemListCount(vCardImpl* t, std.ec* pItemList)
+    internal static unsafe int CardItemListCount(vCardImpl* t, std.ItemVector* pItemList)
     {
         return (*(int*)((nint)((void*)pItemList) + 4) - *(int*)pItemList) >> 2;
     }
 
-    internal static unsafe void ItemVectorTidy(std.ec* t)
+    internal static unsafe void ItemVectorTidy(std.ItemVector* t)
     {
         if (*(int*)t != 0)
         {
@@ -2518,7 +2518,7 @@ internal partial class Module1
         *(int*)((nint)((void*)t) + 8) = 0;
     }
 
-    internal static unsafe void ItemVectorPushBack(std.ec* t, vCardItemImpl** _Val)
+    internal static unsafe void ItemVectorPushBack(std.ItemVector* t, vCardItemImpl** _Val)
     {
         uint last = (uint)(*(int*)((nint)((void*)t) + 4));
         bool inside = ((nuint)_Val < last) && ((uint)(*(int*)t) <= (nuint)_Val);
@@ -2589,7 +2589,7 @@ internal partial class Module1
         *(int*)((nint)((void*)t) + 4) = (*(int*)((nint)((void*)t) + 4) + 4);
     }
 
-    internal static unsafe void AddressVectorTidy(std.ee* t)
+    internal static unsafe void AddressVectorTidy(std.AddressVector* t)
     {
         if (*(int*)t != 0)
         {
@@ -2602,7 +2602,7 @@ internal partial class Module1
         *(int*)((nint)((void*)t) + 8) = 0;
     }
 
-    internal static unsafe void AddressVectorPushBack(std.ee* t, vCardAddressImpl** _Val)
+    internal static unsafe void AddressVectorPushBack(std.AddressVector* t, vCardAddressImpl** _Val)
     {
         uint last = (uint)(*(int*)((nint)((void*)t) + 4));
         bool inside = ((nuint)_Val < last) && ((uint)(*(int*)t) <= (nuint)_Val);
@@ -2673,23 +2673,23 @@ internal partial class Module1
         *(int*)((nint)((void*)t) + 4) = (*(int*)((nint)((void*)t) + 4) + 4);
     }
 
-    internal static unsafe void ItemAllocatorDeallocate(std.eg* t, vCardItemImpl** _Ptr, uint __unnamed001)
+    internal static unsafe void ItemAllocatorDeallocate(std.ItemAllocator* t, vCardItemImpl** _Ptr, uint __unnamed001)
     {
         delete((void*)_Ptr);
     }
 
-    internal static unsafe void AddressAllocatorDeallocate(std.eh* t, vCardAddressImpl** _Ptr, uint __unnamed001)
+    internal static unsafe void AddressAllocatorDeallocate(std.AddressAllocator* t, vCardAddressImpl** _Ptr, uint __unnamed001)
     {
         delete((void*)_Ptr);
     }
 
-    internal static unsafe vCardItemImpl** ItemVectorUmove(std.ec* t, vCardItemImpl** _First, vCardItemImpl** _Last, vCardItemImpl** _Ptr)
+    internal static unsafe vCardItemImpl** ItemVectorUmove(std.ItemVector* t, vCardItemImpl** _First, vCardItemImpl** _Last, vCardItemImpl** _Ptr)
     {
         uint bytes = (uint)(int)((((nint)_Last - (nint)_First) >> 2) * 4);
         return (vCardItemImpl**)((nint)memmove(_Ptr, _First, bytes) + (int)bytes);
     }
 
-    internal static unsafe vCardAddressImpl** AddressVectorUmove(std.ee* t, vCardAddressImpl** _First,
+    internal static unsafe vCardAddressImpl** AddressVectorUmove(std.AddressVector* t, vCardAddressImpl** _First,
         vCardAddressImpl** _Last, vCardAddressImpl** _Ptr)
     {
         uint bytes = (uint)(int)((((nint)_Last - (nint)_First) >> 2) * 4);
@@ -2712,13 +2712,13 @@ internal partial class Module1
         return 1;
     }
 
-    internal static unsafe void CStringVectorTidy(std.ek* t)
+    internal static unsafe void CStringVectorTidy(std.CStringVector* t)
     {
         if (*(int*)t != 0)
         {
             ContainerBaseDestruct((std._Container_base0*)t);
             arv((StdCString*)(*(int*)t), (StdCString*)(*(int*)((nint)((void*)t) + 4)),
-                (std.eo*)((nint)((void*)t) + 12), default(std._Nonscalar_ptr_iterator_tag));
+                (std.CStringAllocator*)((nint)((void*)t) + 12), default(std._Nonscalar_ptr_iterator_tag));
             delete((void*)(*(int*)t));
         }
 
@@ -2727,24 +2727,24 @@ internal partial class Module1
         *(int*)((nint)((void*)t) + 8) = 0;
     }
 
-    internal static unsafe std.el* CStringVectorBegin(std.ek* t, std.el* x)
+    internal static unsafe std.CStringIterator* CStringVectorBegin(std.CStringVector* t, std.CStringIterator* x)
     {
         *(int*)x = *(int*)t;
         return x;
     }
 
-    internal static unsafe std.el* CStringVectorEnd(std.ek* t, std.el* x)
+    internal static unsafe std.CStringIterator* CStringVectorEnd(std.CStringVector* t, std.CStringIterator* x)
     {
         *(int*)x = *(int*)((nint)((void*)t) + 4);
         return x;
     }
 
-    internal static unsafe StdCString* CStringVectorAt(std.ek* t, uint _Pos)
+    internal static unsafe StdCString* CStringVectorAt(std.CStringVector* t, uint _Pos)
     {
         return (StdCString*)((int)(_Pos * 32) + (*(int*)t));
     }
 
-    internal static unsafe void CStringVectorPushBack(std.ek* t, StdCString* _Val)
+    internal static unsafe void CStringVectorPushBack(std.CStringVector* t, StdCString* _Val)
     {
         uint last = (uint)(*(int*)((nint)((void*)t) + 4));
         bool inside = ((nuint)_Val < last) && ((uint)(*(int*)t) <= (nuint)_Val);
@@ -2756,7 +2756,7 @@ internal partial class Module1
                 arm(t, 1u);
             }
 
-            arr((std.eo*)((nint)((void*)t) + 12), (StdCString*)(*(int*)((nint)((void*)t) + 4)), (StdCString*)((int)(index * 32) + (*(int*)t)));
+            arr((std.CStringAllocator*)((nint)((void*)t) + 12), (StdCString*)(*(int*)((nint)((void*)t) + 4)), (StdCString*)((int)(index * 32) + (*(int*)t)));
             *(int*)((nint)((void*)t) + 4) = (*(int*)((nint)((void*)t) + 4) + 32);
             return;
         }
@@ -2770,18 +2770,18 @@ internal partial class Module1
         *(int*)((nint)((void*)t) + 4) = (*(int*)((nint)((void*)t) + 4) + 32);
     }
 
-    internal static unsafe StdCString* CStringIteratorDeref(std.el* t)
+    internal static unsafe StdCString* CStringIteratorDeref(std.CStringIterator* t)
     {
         return (StdCString*)(*(int*)t);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IteratorNotEqual(std.em* t, std.em* _Right)
+    internal static unsafe bool IteratorNotEqual(std.CStringConstIterator* t, std.CStringConstIterator* _Right)
     {
         return *(int*)t != *(int*)_Right;
     }
 
-    internal static unsafe void MultiToWideBufferDestroy(ATL.en* t)
+    internal static unsafe void MultiToWideBufferDestroy(ATL.CA2WEX* t)
     {
         char* buffer = *(char**)t;
         if ((nint)buffer != (nint)t + 4)
@@ -2790,7 +2790,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void MultiToWideBufferInit(ATL.en* t, sbyte* psz, uint nCodePage)
+    internal static unsafe void MultiToWideBufferInit(ATL.CA2WEX* t, sbyte* psz, uint nCodePage)
     {
         if (psz == null)
         {
@@ -2816,13 +2816,13 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void CStringAllocatorDeallocate(std.eo* t, StdCString* _Ptr, uint __unnamed001)
+    internal static unsafe void CStringAllocatorDeallocate(std.CStringAllocator* t, StdCString* _Ptr, uint __unnamed001)
     {
         delete((void*)_Ptr);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool WStringNotEquals(std.r* _Left, char* _Right)
+    internal static unsafe bool WStringNotEquals(std.wstring* _Left, char* _Right)
     {
         char* end = _Right;
         if (*(ushort*)_Right != 0)
@@ -2889,9 +2889,9 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe StdCString* CStringVectorUmove(std.ek* t, StdCString* _First, StdCString* _Last, StdCString* _Ptr)
+    internal static unsafe StdCString* CStringVectorUmove(std.CStringVector* t, StdCString* _First, StdCString* _Last, StdCString* _Ptr)
     {
-        return arx(_First, _Last, _Ptr, (std.eo*)((nint)((void*)t) + 12), 0,
+        return arx(_First, _Last, _Ptr, (std.CStringAllocator*)((nint)((void*)t) + 12), 0,
             default(std._Nonscalar_ptr_iterator_tag));
     }
 
@@ -2902,19 +2902,19 @@ internal partial class Module1
             return 0;
         }
 
-        return (asj((std.dv*)(*(int*)((nint)((void*)t) + 144)), name) != null) ? 1 : 0;
+        return (asj((std.PairVector*)(*(int*)((nint)((void*)t) + 144)), name) != null) ? 1 : 0;
     }
 
     internal static unsafe char* ItemGetParams(vCardItemImpl* t)
     {
-        return (char*)asi((std.dv*)(*(int*)((nint)((void*)t) + 144)));
+        return (char*)asi((std.PairVector*)(*(int*)((nint)((void*)t) + 144)));
     }
 
     internal static unsafe char* ItemGetParam(vCardItemImpl* t, char* name)
     {
         if (name != null)
         {
-            NAME_VALUE_PAIR* pair = asj((std.dv*)(*(int*)((nint)((void*)t) + 144)), name);
+            NAME_VALUE_PAIR* pair = asj((std.PairVector*)(*(int*)((nint)((void*)t) + 144)), name);
             if (pair != null)
             {
                 return (char*)((nint)((void*)pair) + 512);
@@ -3191,7 +3191,7 @@ internal partial class Module1
         return 0;
     }
 
-    internal static unsafe void* SafeAllocate(ATL._ATL_SAFE_ALLOCA_IMPL.bm* t, uint nRequestedSize)
+    internal static unsafe void* SafeAllocate(ATL._ATL_SAFE_ALLOCA_IMPL.CAtlSafeAllocBufferManager* t, uint nRequestedSize)
     {
         uint size = default;
         if (uint.MaxValue - (nRequestedSize) >= 8u)
@@ -3203,8 +3203,8 @@ internal partial class Module1
             afa(-2147024362);
         }
 
-        ATL._ATL_SAFE_ALLOCA_IMPL.bm.CAtlSafeAllocBufferNode* node =
-            (ATL._ATL_SAFE_ALLOCA_IMPL.bm.CAtlSafeAllocBufferNode*)malloc(size);
+        ATL._ATL_SAFE_ALLOCA_IMPL.CAtlSafeAllocBufferManager.CAtlSafeAllocBufferNode* node =
+            (ATL._ATL_SAFE_ALLOCA_IMPL.CAtlSafeAllocBufferManager.CAtlSafeAllocBufferNode*)malloc(size);
         if (node == null)
         {
             return null;
@@ -3215,7 +3215,7 @@ internal partial class Module1
         return (void*)((nint)((void*)node) + 8);
     }
 
-    internal static unsafe char* AtlStringGetBuffer(ATL.bl* t, int nMinBufferLength)
+    internal static unsafe char* AtlStringGetBuffer(ATL.CSimpleStringT* t, int nMinBufferLength)
     {
         if (nMinBufferLength < 0)
         {
@@ -3231,7 +3231,7 @@ internal partial class Module1
         return (char*)(*(int*)t);
     }
 
-    internal static unsafe void AtlStringPrepareWrite(ATL.bl* t, int nLength)
+    internal static unsafe void AtlStringPrepareWrite(ATL.CSimpleStringT* t, int nLength)
     {
         ATL.CStringData* data = (ATL.CStringData*)(*(int*)t - 16);
         int currentLength = *(int*)((nint)((void*)data) + 4);
@@ -3479,7 +3479,7 @@ internal partial class Module1
 
     internal static void ThrowNestedModuleLoadException(Exception innerException, Exception nestedException)
     {
-        throw new b.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
+        throw new CrtImplementationDetails.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
     }
 
     [SecuritySafeCritical]
@@ -3525,38 +3525,38 @@ internal partial class Module1
 
     internal static void ResetPerProcessInitState()
     {
-        perProcessInitState = b.Progress.State.Uninitialized;
+        perProcessInitState = CrtImplementationDetails.Progress.State.Uninitialized;
     }
 
     internal static void ResetNativeInitState()
     {
-        nativeInitState = b.Progress.State.Uninitialized;
+        nativeInitState = CrtImplementationDetails.Progress.State.Uninitialized;
     }
 
     internal static void ResetPerAppDomainInitState()
     {
-        perAppDomainInitState = b.Progress.State.Uninitialized;
+        perAppDomainInitState = CrtImplementationDetails.Progress.State.Uninitialized;
     }
 
     internal static void ResetVtablesInitState()
     {
-        vtablesInitState = b.Progress.State.Uninitialized;
+        vtablesInitState = CrtImplementationDetails.Progress.State.Uninitialized;
     }
 
     [SecurityCritical]
-    internal unsafe static void InitializeDefaultAppDomain(b.LanguageSupport* t)
+    internal unsafe static void InitializeDefaultAppDomain(CrtImplementationDetails.LanguageSupport* t)
     {
-        GcRootAssign((et*)t, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+        GcRootAssign((gcroot*)t, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
         azf();
     }
 
     [DebuggerStepThrough]
     [SecurityCritical]
-    internal unsafe static void InitializeUninitializer(b.LanguageSupport* t)
+    internal unsafe static void InitializeUninitializer(CrtImplementationDetails.LanguageSupport* t)
     {
-        GcRootAssign((et*)t, "The C++ module failed to load during registration for the unload events.\n");
+        GcRootAssign((gcroot*)t, "The C++ module failed to load during registration for the unload events.\n");
         EventHandler handler = new EventHandler(DomainUnload);
-        b.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+        CrtImplementationDetails.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
     }
 
     [SecurityCritical]
@@ -3600,7 +3600,7 @@ internal partial class Module1
     [SecurityCritical]
     [DebuggerStepThrough]
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-    internal unsafe static void Cleanup(b.LanguageSupport* t, Exception innerException)
+    internal unsafe static void Cleanup(CrtImplementationDetails.LanguageSupport* t, Exception innerException)
     {
         try
         {
@@ -3622,28 +3622,28 @@ internal partial class Module1
     }
 
     [SecurityCritical]
-    internal unsafe static b.LanguageSupport* LanguageSupportConstruct(b.LanguageSupport* t)
+    internal unsafe static CrtImplementationDetails.LanguageSupport* LanguageSupportConstruct(CrtImplementationDetails.LanguageSupport* t)
     {
-        GcRootConstruct((et*)t);
+        GcRootConstruct((gcroot*)t);
         return t;
     }
 
     [SecurityCritical]
-    internal unsafe static void LanguageSupportDestroy(b.LanguageSupport* t)
+    internal unsafe static void LanguageSupportDestroy(CrtImplementationDetails.LanguageSupport* t)
     {
-        GcRootDestroy((et*)t);
+        GcRootDestroy((gcroot*)t);
     }
 
     [SecurityCritical]
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
     [DebuggerStepThrough]
-    internal unsafe static void LanguageSupportInitialize(b.LanguageSupport* t)
+    internal unsafe static void LanguageSupportInitialize(CrtImplementationDetails.LanguageSupport* t)
     {
         bool registered = false;
         RuntimeHelpers.PrepareConstrainedRegions();
         try
         {
-            GcRootAssign((et*)t, "The C++ module failed to load.\n");
+            GcRootAssign((gcroot*)t, "The C++ module failed to load.\n");
             RuntimeHelpers.PrepareConstrainedRegions();
             try
             {
@@ -3663,7 +3663,7 @@ internal partial class Module1
                 Cleanup(t, ex);
             }
 
-            throw new b.ModuleLoadException(GcRootGet((et*)t), ex);
+            throw new CrtImplementationDetails.ModuleLoadException(GcRootGet((gcroot*)t), ex);
         }
         catch
         {
@@ -3672,13 +3672,13 @@ internal partial class Module1
                 Cleanup(t, null);
             }
 
-            throw new b.ModuleLoadException(GcRootGet((et*)t), (Exception)null);
+            throw new CrtImplementationDetails.ModuleLoadException(GcRootGet((gcroot*)t), (Exception)null);
         }
     }
 
     [SecuritySafeCritical]
     [DebuggerStepThrough]
-    internal unsafe static et* GcRootConstruct(et* t)
+    internal unsafe static gcroot* GcRootConstruct(gcroot* t)
     {
         IntPtr handle = (IntPtr)GCHandle.Alloc((object)null);
         *(int*)t = (int)handle.ToPointer();
@@ -3687,7 +3687,7 @@ internal partial class Module1
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal unsafe static void GcRootDestroy(et* t)
+    internal unsafe static void GcRootDestroy(gcroot* t)
     {
         GCHandle handle = (GCHandle)new IntPtr(*(int*)t);
         handle.Free();
@@ -3696,7 +3696,7 @@ internal partial class Module1
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal unsafe static et* GcRootAssign(et* x, string t)
+    internal unsafe static gcroot* GcRootAssign(gcroot* x, string t)
     {
         GCHandle handle = (GCHandle)new IntPtr(*(int*)x);
         handle.Target = t;
@@ -3704,7 +3704,7 @@ internal partial class Module1
     }
 
     [SecuritySafeCritical]
-    internal unsafe static string GcRootGet(et* t)
+    internal unsafe static string GcRootGet(gcroot* t)
     {
         GCHandle handle = (GCHandle)new IntPtr(*(int*)t);
         return (string)handle.Target;
@@ -3901,7 +3901,7 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal static ModuleHandle ThisModuleHandle()
     {
-        return typeof(b.ThisModule).Module.ModuleHandle;
+        return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
     }
 
     [DebuggerStepThrough]

@@ -34,7 +34,7 @@ using System.Runtime.InteropServices;
 // area's (tagSIZE each: ayt(t, client area, image, zoom)), +544 the loaded GpImage*, +548 left, +552 top,
 // +556 width, +560 height of the zoomed image in the client area, +564 the parent's HWND.
 [StructLayout(LayoutKind.Sequential, Size = 568)] internal struct ImageDisplayWnd { }
-[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct et { }                  // gcroot<String^>
+[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct gcroot { }              // gcroot<String^>
 
 internal struct tagSIZE
 {
@@ -126,24 +126,24 @@ internal unsafe struct _browseinfoW
 
 namespace std
 {
-    [StructLayout(LayoutKind.Sequential, Size = 28)] internal struct r { }   // wstring
-    [StructLayout(LayoutKind.Sequential, Size = 28)] internal struct q { }   // string
-    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct ap { }  // vector<TCsvGridW>
-    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct dp { }  // vector<vCardImpl*>
-    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct dv { }  // vector<NAME_VALUE_PAIR*>
-    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct dw { }  // vector<wstring>
-    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct ec { }  // vector<vCardItemImpl*>
-    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct ee { }  // vector<vCardAddressImpl*>
-    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct ek { }  // vector<StdCString>
-    [StructLayout(LayoutKind.Sequential, Size = 1)] internal struct aq { }   // their allocators
-    [StructLayout(LayoutKind.Sequential, Size = 1)] internal struct ds { }
-    [StructLayout(LayoutKind.Sequential, Size = 1)] internal struct ea { }
-    [StructLayout(LayoutKind.Sequential, Size = 1)] internal struct dz { }
-    [StructLayout(LayoutKind.Sequential, Size = 1)] internal struct eg { }
-    [StructLayout(LayoutKind.Sequential, Size = 1)] internal struct eh { }
-    [StructLayout(LayoutKind.Sequential, Size = 1)] internal struct eo { }
-    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct el { }   // iterators of vector<StdCString>
-    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct em { }
+    [StructLayout(LayoutKind.Sequential, Size = 28)] internal struct wstring { }
+    [StructLayout(LayoutKind.Sequential, Size = 28)] internal struct @string { }
+    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct GridVector { }            // vector<TCsvGridW>
+    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct CardVector { }            // vector<vCardImpl*>
+    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct PairVector { }            // vector<NAME_VALUE_PAIR*>
+    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct WStringVector { }         // vector<wstring>
+    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct ItemVector { }            // vector<vCardItemImpl*>
+    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct AddressVector { }         // vector<vCardAddressImpl*>
+    [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct CStringVector { }         // vector<StdCString>
+    [StructLayout(LayoutKind.Sequential, Size = 1)] internal struct GridAllocator { }          // their allocators
+    [StructLayout(LayoutKind.Sequential, Size = 1)] internal struct CardAllocator { }
+    [StructLayout(LayoutKind.Sequential, Size = 1)] internal struct PairAllocator { }
+    [StructLayout(LayoutKind.Sequential, Size = 1)] internal struct WStringAllocator { }
+    [StructLayout(LayoutKind.Sequential, Size = 1)] internal struct ItemAllocator { }
+    [StructLayout(LayoutKind.Sequential, Size = 1)] internal struct AddressAllocator { }
+    [StructLayout(LayoutKind.Sequential, Size = 1)] internal struct CStringAllocator { }
+    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct CStringIterator { }        // iterators of vector<StdCString>
+    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct CStringConstIterator { }
     [StructLayout(LayoutKind.Sequential, Size = 1)] internal struct _Container_base0 { }
     [StructLayout(LayoutKind.Sequential, Size = 1)] internal struct _Nonscalar_ptr_iterator_tag { }
     [StructLayout(LayoutKind.Sequential, Size = 12)] internal struct exception { }
@@ -158,15 +158,15 @@ namespace ATL
     }
 
     [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct CStringData { }  // manager, length, allocated, references
-    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct bl { }            // CSimpleStringT: its characters
-    [StructLayout(LayoutKind.Sequential, Size = 132)] internal struct dr { }
-    [StructLayout(LayoutKind.Sequential, Size = 260)] internal struct en { }
+    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct CSimpleStringT { }  // its characters
+    [StructLayout(LayoutKind.Sequential, Size = 132)] internal struct CW2AEX { }         // CW2AEX<128>
+    [StructLayout(LayoutKind.Sequential, Size = 260)] internal struct CA2WEX { }         // CA2WEX<128>
     [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct CAtlBaseModule { }
 
     internal class _ATL_SAFE_ALLOCA_IMPL
     {
         [StructLayout(LayoutKind.Sequential, Size = 4)]
-        internal struct bm
+        internal struct CAtlSafeAllocBufferManager
         {
             [StructLayout(LayoutKind.Sequential, Size = 8)] internal struct CAtlSafeAllocBufferNode { }
         }
@@ -219,7 +219,7 @@ namespace Gdiplus
     [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct GdiplusStartupOutput { }
 }
 
-namespace b
+namespace CrtImplementationDetails
 {
     [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct LanguageSupport { }  // +0 gcroot<String^>
 

@@ -20,7 +20,7 @@ public unsafe class CsvTests
             Assert.Equal(1, Module1.CsvReaderOpen(&reader, p));
         }
         Assert.Equal(text, StringTests.Text(&reader));
-        Module1.ResetWString((std.r*)&reader);
+        Module1.ResetWString((std.wstring*)&reader);
         File.Delete(path);
     }
 

@@ -9,8 +9,8 @@ public unsafe class StartupTests
     {
         Assert.Equal(1, Module1.initialized);
         Assert.Equal(1, Module1.yq);
-        Assert.Equal(b.Progress.State.Completed, Module1.perProcessInitState);
-        Assert.Equal(b.Progress.State.Completed, Module1.perAppDomainInitState);
+        Assert.Equal(CrtImplementationDetails.Progress.State.Completed, Module1.perProcessInitState);
+        Assert.Equal(CrtImplementationDetails.Progress.State.Completed, Module1.perAppDomainInitState);
         Assert.True(Module1.yy != null && Module1.__onexitbegin_app_domain != null);
         Assert.Equal(2, Module1.lockRefCount);
         fixed (char* line = "a,b") {

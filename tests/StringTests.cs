@@ -6,12 +6,12 @@ using Xunit;
 // The string and vector rules, through the first commit's functions.
 public unsafe class StringTests
 {
-    internal static string Text(void* s) => new string(Module1.bbp((std.r*)s), 0, *(int*)((byte*)s + 16));
+    internal static string Text(void* s) => new string(Module1.bbp((std.wstring*)s), 0, *(int*)((byte*)s + 16));
 
     internal static void Make(void* s, string text)
     {
         fixed (char* p = text) {
-            Module1.ConstructWString((std.r*)s, p);
+            Module1.ConstructWString((std.wstring*)s, p);
         }
     }
 
@@ -27,14 +27,14 @@ public unsafe class StringTests
             Assert.Equal("a------b------c", Text(&s));
             Assert.Equal(7, Module1.CStringFind(&s, b, 0));
             Assert.Equal(-1, Module1.CStringFind(&s, b, 8));
-            Assert.Equal(11u, Module1.WStringReverseFind((std.r*)&s, three, uint.MaxValue, 3));
-            Assert.Equal(uint.MaxValue, Module1.WStringReverseFind((std.r*)&s, twice, uint.MaxValue, 2));
+            Assert.Equal(11u, Module1.WStringReverseFind((std.wstring*)&s, three, uint.MaxValue, 3));
+            Assert.Equal(uint.MaxValue, Module1.WStringReverseFind((std.wstring*)&s, twice, uint.MaxValue, 2));
             Module1.CStringReplace(&s, three, comma);
             Assert.Equal(-1, Module1.CStringCompare(&s, abd));
             Assert.Equal(1, Module1.CStringCompare(&s, ab));
-            Assert.Equal(0, Module1.CStringCompare(&s, Module1.bbp((std.r*)&s)));
+            Assert.Equal(0, Module1.CStringCompare(&s, Module1.bbp((std.wstring*)&s)));
         }
-        Module1.ResetWString((std.r*)&s);
+        Module1.ResetWString((std.wstring*)&s);
     }
 
     [Fact]
@@ -52,7 +52,7 @@ public unsafe class StringTests
     [Fact]
     public void ReserveKeepsTheTextOnTheHeapAndBack()
     {
-        std.r s;
+        std.wstring s;
         Make(&s, "abc");
         Module1.WStringReserve(&s, 40);
         Assert.True(*(int*)((byte*)&s + 20) >= 40);
@@ -65,7 +65,7 @@ public unsafe class StringTests
     [Fact]
     public void AppendAndAssignFromInsideTheString()
     {
-        std.r s;
+        std.wstring s;
         Make(&s, "0123456");
         Module1.OperatorPlusAssign(&s, Module1.bbp(&s) + 4);
         Assert.Equal("0123456456", Text(&s));
@@ -73,7 +73,7 @@ public unsafe class StringTests
         Assert.Equal("456", Text(&s));
         Module1.ResetWString(&s);
 
-        std.q n = default;
+        std.@string n = default;
         *(int*)((byte*)&n + 20) = 15;
         fixed (byte* p = System.Text.Encoding.ASCII.GetBytes("a narrow text past sixteen\0")) {
             Module1.StringAssign(&n, (sbyte*)p);
@@ -92,10 +92,10 @@ public unsafe class StringTests
         for (int i = 0; i < 5; i++) {
             Make(&column, "display text " + i);
             Make((byte*)&column + 28, "\"actual " + i + "\"");
-            Module1.GridVectorPushBack((std.ap*)&line, &column);
+            Module1.GridVectorPushBack((std.GridVector*)&line, &column);
             Module1.aax(&column);
         }
-        Module1.GridVectorPushBack((std.ap*)&line, (TCsvGridW*)(*(int*)&line) + 1);
+        Module1.GridVectorPushBack((std.GridVector*)&line, (TCsvGridW*)(*(int*)&line) + 1);
         Assert.Equal(6, Module1.CsvLineColumnCount(&line));
         char* buffer = stackalloc char[32];
         Assert.True(Module1.CsvLineGetColumnText(&line, 4, buffer, 32, false));
@@ -109,7 +109,7 @@ public unsafe class StringTests
     [Fact]
     public void CStringVectorPushBackOfItsOwnElement()
     {
-        std.ek vector = default;
+        std.CStringVector vector = default;
         StdCString s;
         Make(&s, "the first element");
         Module1.CStringVectorPushBack(&vector, &s);
@@ -119,7 +119,7 @@ public unsafe class StringTests
         Assert.Equal(4, (*(int*)((byte*)&vector + 4) - *(int*)&vector) / 32);
         Assert.Equal("the first element", Text(Module1.CStringVectorAt(&vector, 3)));
         Module1.CStringVectorTidy(&vector);
-        Module1.ResetWString((std.r*)&s);
+        Module1.ResetWString((std.wstring*)&s);
     }
 
     [Fact]
@@ -132,7 +132,7 @@ public unsafe class StringTests
         char* chars = (char*)(data + 4);
         chars[0] = 'a'; chars[1] = 'b'; chars[2] = 'c';
         int handle = (int)chars;
-        ATL.bl* str = (ATL.bl*)&handle;
+        ATL.CSimpleStringT* str = (ATL.CSimpleStringT*)&handle;
         char* forked = Module1.AtlStringGetBuffer(str, 5);
         Assert.NotEqual((nint)chars, (nint)forked);
         Assert.Equal(1, data[3]);

@@ -110,7 +110,7 @@ public unsafe class VcardTests
         fixed (char* type = "TYPE") {
             Assert.Equal(0, Module1.ItemHasParam((vCardItemImpl*)Module1.CardItem1(card), type));
         }
-        Assert.Equal(0, Module1.CardItemListCount(card, (std.ec*)((byte*)card + 1844)));
+        Assert.Equal(0, Module1.CardItemListCount(card, (std.ItemVector*)((byte*)card + 1844)));
         Assert.Equal(1, Module1.CardListCount(card));
         Assert.Equal(0, Module1.MultiContactCount(Load("")));
         m = (MultiContactVcardImpl*)Module1.LVCARD_NewMultiContactVcard();
