@@ -24,7 +24,7 @@ internal static partial class Program
         fixed (char* p = path) {
             Module1.CsvReaderOpen(&reader, p);
         }
-        string content = new string(Module1.bbp((std.wstring*)&reader), 0, *(int*)((byte*)&reader + 16));
+        string content = new string(Module1.WStringData((std.wstring*)&reader), 0, *(int*)((byte*)&reader + 16));
         Console.WriteLine("Shift_JIS file, first line: " + content.Split('\r')[0]);
         Module1.ResetWString((std.wstring*)&reader);
         File.Delete(path);

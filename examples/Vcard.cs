@@ -38,5 +38,5 @@ internal static partial class Program
         }
     }
 
-    private static unsafe string VcardText(byte* s) => new string(Module1.bbp((std.wstring*)s), 0, *(int*)(s + 16));
+    private static unsafe string VcardText(byte* s) => new string(Module1.WStringData((std.wstring*)s), 0, *(int*)(s + 16));
 }

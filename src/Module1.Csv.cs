@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 // CSV lines and CSV text files.
 internal partial class Module1
 {
-    internal static unsafe TCsvLineW* fz;
+    internal static unsafe TCsvLineW* csvLine;
 
     // Makes lpszLineText the current line: columns split at commas, a column in double quotes may
     // hold commas and doubled quotes. Each column keeps its display text and its actual text.
@@ -41,13 +41,13 @@ internal partial class Module1
                     }
                 }
 
-                zq((std.wstring*)&column, current, 1u);
+                AppendWString((std.wstring*)&column, current, 1u);
                 current++;
             }
 
-            zt((std.wstring*)((nint)((void*)&column) + 28), start, (uint)(current - start));
+            AssignWString((std.wstring*)((nint)((void*)&column) + 28), start, (uint)(current - start));
             GridVectorPushBack((std.GridVector*)line, &column);
-            aax(&column);
+            GridDestroy(&column);
             if (*current == '\0')
             {
                 break;
@@ -56,7 +56,7 @@ internal partial class Module1
             current++;
         }
 
-        fz = line;
+        csvLine = line;
         return 1;
     }
 
@@ -69,7 +69,7 @@ internal partial class Module1
 
     // The texts of the line's columns (their actual texts, as the line writes them, or their display
     // texts) joined with commas, cut to bufferSize and terminated.
-    internal static unsafe void abf(TCsvLineW* t, char* buffer, int bufferSize, [MarshalAs(UnmanagedType.U1)] bool bActual)
+    internal static unsafe void CsvLineGetText(TCsvLineW* t, char* buffer, int bufferSize, [MarshalAs(UnmanagedType.U1)] bool bActual)
     {
         char comma = ',';
         char end = '\0';
@@ -79,7 +79,7 @@ internal partial class Module1
         {
             if (i > 0)
             {
-                zq(&line, &comma, 1u);
+                AppendWString(&line, &comma, 1u);
             }
 
             OperatorPlusAssign(&line, (std.wstring*)(*(int*)t + i * 56 + (bActual ? 28 : 0)));
@@ -89,7 +89,7 @@ internal partial class Module1
         {
             int length = *(int*)((nint)((void*)&line) + 16);
             length = (length < bufferSize - 1) ? length : (bufferSize - 1);
-            CharTraitsMove(buffer, bbp(&line), (uint)length);
+            CharTraitsMove(buffer, WStringData(&line), (uint)length);
             buffer[length] = '\0';
         }
 
@@ -99,7 +99,7 @@ internal partial class Module1
     // Sets the column's display text, and its actual text to the CSV form of it: in double quotes,
     // quotes doubled, when it holds a comma, a quote or a line break. Empty columns are added up to
     // intIndex.
-    internal static unsafe void abd(TCsvLineW* t, int intIndex, char* lpszText)
+    internal static unsafe void CsvLineSetColumnText(TCsvLineW* t, int intIndex, char* lpszText)
     {
         TCsvGridW empty;
         GridConstruct(&empty);
@@ -108,7 +108,7 @@ internal partial class Module1
             GridVectorPushBack((std.GridVector*)t, &empty);
         }
 
-        aax(&empty);
+        GridDestroy(&empty);
         std.wstring* column = (std.wstring*)(*(int*)t + intIndex * 56);
         std.wstring* actual = (std.wstring*)((nint)((void*)column) + 28);
         AssignWString(column, lpszText);
@@ -125,22 +125,22 @@ internal partial class Module1
         }
 
         char quote = '"';
-        zt(actual, &quote, 1u);
+        AssignWString(actual, &quote, 1u);
         for (char* current = lpszText; *current != '\0'; current++)
         {
-            zq(actual, current, 1u);
+            AppendWString(actual, current, 1u);
             if (*current == '"')
             {
-                zq(actual, current, 1u);
+                AppendWString(actual, current, 1u);
             }
         }
 
-        zq(actual, &quote, 1u);
+        AppendWString(actual, &quote, 1u);
     }
 
     // Reads the whole file at szFilePath into pText, decoded from the encoding DetectEncoding finds,
     // without a byte-order mark. Returns 0 when the file cannot be opened.
-    internal static unsafe int aby(char* szFilePath, std.wstring* pText)
+    internal static unsafe int ReadTextFile(char* szFilePath, std.wstring* pText)
     {
         void* handle = CreateFileW(szFilePath, 2147483648u, 1u, null, 3u, 128u, null);
         if ((nint)handle == -1)
@@ -171,7 +171,7 @@ internal partial class Module1
 
         if (format == CFileUtility.ENCODING_FORMAT.ENCODING_UTF16LE || format == CFileUtility.ENCODING_FORMAT.ENCODING_UTF16BE)
         {
-            zt(pText, (char*)(buffer + 2), (uint)(bytes - 2) / 2);
+            AssignWString(pText, (char*)(buffer + 2), (uint)(bytes - 2) / 2);
         }
         else if (format == CFileUtility.ENCODING_FORMAT.ENCODING_EUCJP)
         {
@@ -185,7 +185,7 @@ internal partial class Module1
             CharsetUtf8 charset;
             CharsetConstruct(&charset);
             int skip = (bytes >= 3 && *buffer == 239 && buffer[1] == 187 && buffer[2] == 191) ? 3 : 0;
-            acs((std.@string*)((nint)((void*)&charset) + 4), (sbyte*)(buffer + skip), (uint)(bytes - skip));
+            StringAssign((std.@string*)((nint)((void*)&charset) + 4), (sbyte*)(buffer + skip), (uint)(bytes - skip));
             if (format == CFileUtility.ENCODING_FORMAT.ENCODING_UTF8 || format == CFileUtility.ENCODING_FORMAT.ENCODING_UTF8N)
             {
                 Utf8ToWide(&charset);
@@ -195,7 +195,7 @@ internal partial class Module1
                 DefaultToWide((CharsetDefault*)&charset);
             }
 
-            zt(pText, (std.wstring*)((nint)((void*)&charset) + 88), 0u, uint.MaxValue);
+            AssignWString(pText, (std.wstring*)((nint)((void*)&charset) + 88), 0u, uint.MaxValue);
             CharsetDestroy(&charset);
         }
 
@@ -222,7 +222,7 @@ internal partial class Module1
     }
 
     // Whether every byte is 7-bit ASCII, which UTF-8 reads as it is.
-    internal static unsafe int acc(byte* pbtBuffer, int iBytes)
+    internal static unsafe int IsAscii(byte* pbtBuffer, int iBytes)
     {
         for (int i = 0; i < iBytes; i++)
         {
@@ -236,7 +236,7 @@ internal partial class Module1
     }
 
     // Whether iBytes bytes from iOffset are well-formed UTF-8.
-    internal static unsafe int acb(byte* pbtBuffer, int iOffset, int iBytes)
+    internal static unsafe int IsUtf8(byte* pbtBuffer, int iOffset, int iBytes)
     {
         byte* current = pbtBuffer + iOffset;
         byte* end = current + iBytes;

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-// The image window: its creation, its window procedure and the layout of its zoom (ayt).
+// The image window: its creation, its window procedure and the layout of its zoom (SetZoom).
 internal partial class Module1
 {
     [UnmanagedFunctionPointer(CallingConvention.StdCall)]
@@ -13,15 +13,14 @@ internal partial class Module1
 
     internal static uint GdiplusToken;
 
-    // Sets the zoom and lays the image out for it: a is the client area's size, b the image's; the
-    // zoomed image is centred in the client area.
-    internal static unsafe void ayt(ImageDisplayWnd* t, tagSIZE a, tagSIZE b, double zoom)
+    // Sets the zoom and lays the image out for it; the zoomed image is centred in the client area.
+    internal static unsafe void SetZoom(ImageDisplayWnd* t, tagSIZE clientSize, tagSIZE imageSize, double zoom)
     {
         *(double*)((nint)((void*)t) + 520) = zoom;
-        int width = (int)(b.cx * zoom);
-        int height = (int)(b.cy * zoom);
-        *(int*)((nint)((void*)t) + 548) = (a.cx - width) / 2;
-        *(int*)((nint)((void*)t) + 552) = (a.cy - height) / 2;
+        int width = (int)(imageSize.cx * zoom);
+        int height = (int)(imageSize.cy * zoom);
+        *(int*)((nint)((void*)t) + 548) = (clientSize.cx - width) / 2;
+        *(int*)((nint)((void*)t) + 552) = (clientSize.cy - height) / 2;
         *(int*)((nint)((void*)t) + 556) = width;
         *(int*)((nint)((void*)t) + 560) = height;
     }
@@ -89,7 +88,7 @@ internal partial class Module1
             case 5u:
                 *(int*)((nint)((void*)t) + 536) = lParam & 0xFFFF;
                 *(int*)((nint)((void*)t) + 540) = (lParam >> 16) & 0xFFFF;
-                ayt(t, *(tagSIZE*)((nint)((void*)t) + 536), *(tagSIZE*)((nint)((void*)t) + 528), *(double*)((nint)((void*)t) + 520));
+                SetZoom(t, *(tagSIZE*)((nint)((void*)t) + 536), *(tagSIZE*)((nint)((void*)t) + 528), *(double*)((nint)((void*)t) + 520));
                 InvalidateRect(hwnd, null, 1);
                 return 0;
             case 522u:
@@ -155,7 +154,7 @@ internal partial class Module1
             zoom = Math.Min(*(int*)((nint)((void*)t) + 536) / (double)width, *(int*)((nint)((void*)t) + 540) / (double)height);
         }
 
-        ayt(t, *(tagSIZE*)((nint)((void*)t) + 536), *(tagSIZE*)((nint)((void*)t) + 528), zoom);
+        SetZoom(t, *(tagSIZE*)((nint)((void*)t) + 536), *(tagSIZE*)((nint)((void*)t) + 528), zoom);
         InvalidateRect((HWND__*)(*(int*)t), null, 1);
     }
 

@@ -4,12 +4,12 @@ using System.Runtime.InteropServices;
 // The module's start and unload.
 internal partial class Module1
 {
-    internal static bool yn;    // the per-process part is started
-    internal static bool yt;    // the native runtime was started by this module
-    internal static bool yp;    // the native part is started
-    internal static int yq;     // the domains this module is started in
-    internal static uint yx;    // the per-process exit list: its room, first and last entry
-    internal static unsafe void* yy, yz;
+    internal static bool perProcessInitialized;     // the per-process part is started
+    internal static bool nativeRuntimeStarted;      // the native runtime was started by this module
+    internal static bool nativeInitialized;         // the native part is started
+    internal static int appDomainCount;             // the domains this module is started in
+    internal static uint __exit_list_size_m;        // the per-process exit list: its room, first and last entry
+    internal static unsafe void* __onexitbegin_m, __onexitend_m;
     internal static __enative_startup_state __native_startup_state;
     internal static uint __native_dllmain_reason = uint.MaxValue, __native_vcclrit_reason = uint.MaxValue;
 
@@ -29,23 +29,23 @@ internal partial class Module1
     }
 
     // Whether the module has per-process parts to start: its exit list and RegisterAtExit.
-    internal static bool azc()
+    internal static bool HasPerProcessParts()
     {
         return true;
     }
 
     // Whether the module has native initialisers to run: none, as the native half starts itself.
-    internal static bool azd()
+    internal static bool HasNativeInitializers()
     {
         return false;
     }
 
-    internal static unsafe void azf()
+    internal static unsafe void RunDefaultDomainCallback()
     {
         DefaultDomainCallback(null);
     }
 
-    internal static unsafe void azt(CrtImplementationDetails.LanguageSupport* t)
+    internal static unsafe void InitializeModule(CrtImplementationDetails.LanguageSupport* t)
     {
         isDefaultDomain = AppDomain.CurrentDomain.IsDefaultAppDomain();
         if (NeedsInitialization())
@@ -54,7 +54,7 @@ internal partial class Module1
             perProcessInitState = CrtImplementationDetails.Progress.State.Started;
             _initatexit_m();
             RegisterAtExit();
-            yn = true;
+            perProcessInitialized = true;
             perProcessInitState = CrtImplementationDetails.Progress.State.Completed;
         }
 
@@ -71,23 +71,23 @@ internal partial class Module1
         initialized = 1;
     }
 
-    internal static unsafe void azw()
+    internal static unsafe void RunUninitializeDefaultDomainCallback()
     {
         UninitializeDefaultDomainCallback(null);
     }
 
-    internal static unsafe void bai(object value)
+    internal static unsafe void SetLockObject(object value)
     {
         lockHandle = GCHandle.ToIntPtr(GCHandle.Alloc(value)).ToPointer();
     }
 
-    internal static object baj()
+    internal static object GetLockObject()
     {
         ValueType handle = GetLockHandle();
         return (handle != null) ? ((GCHandle)handle).Target : null;
     }
 
-    internal static unsafe void bak()
+    internal static unsafe void FreeLockObject()
     {
         ValueType handle = GetLockHandle();
         if (handle != null)
@@ -99,9 +99,9 @@ internal partial class Module1
 
     internal static unsafe int _atexit_m(delegate*<void> func)
     {
-        fixed (uint* size = &yx)
+        fixed (uint* size = &__exit_list_size_m)
         {
-            fixed (void** end = &yz, begin = &yy)
+            fixed (void** end = &__onexitend_m, begin = &__onexitbegin_m)
             {
                 return _atexit_helper(func, size, end, begin);
             }
@@ -116,8 +116,8 @@ internal partial class Module1
 
     internal static unsafe void _exit_callback()
     {
-        RunExitList(yy, yz);
-        yy = yz = null;
+        RunExitList(__onexitbegin_m, __onexitend_m);
+        __onexitbegin_m = __onexitend_m = null;
     }
 
     // Runs an exit list's callbacks, last first, frees the list and lets go of the lock it held.
@@ -140,7 +140,7 @@ internal partial class Module1
         ReleaseLockRef();
     }
 
-    internal static unsafe void agj()
+    internal static unsafe void ReleaseAtExit()
     {
         LCSV_Release();
     }

@@ -4,13 +4,13 @@ using System.Runtime.InteropServices;
 // std::wstring, std::string, std::vector and ATL string members, as MSVC's library does them.
 internal partial class Module1
 {
-    internal static unsafe char* bbp(std.wstring* t)
+    internal static unsafe char* WStringData(std.wstring* t)
     {
         return ((*(uint*)((nint)((void*)t) + 20)) >= 8) ? ((char**)t)[0] : ((char*)t);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool zw(std.wstring* t, uint _Newsize, [MarshalAs(UnmanagedType.U1)] bool _Trim)
+    internal static unsafe bool WStringGrow(std.wstring* t, uint _Newsize, [MarshalAs(UnmanagedType.U1)] bool _Trim)
     {
         uint size = (uint)(*(int*)((nint)((void*)t) + 16));
         uint capacity = (uint)(*(int*)((nint)((void*)t) + 20));
@@ -28,7 +28,7 @@ internal partial class Module1
             }
 
             char* buffer = (char*)NewBuffer((newCapacity + 1) * 2);
-            CharTraitsMove(buffer, bbp(t), size);
+            CharTraitsMove(buffer, WStringData(t), size);
             ResetWString(t);
             *(char**)t = buffer;
             *(int*)((nint)((void*)t) + 20) = (int)newCapacity;
@@ -55,7 +55,7 @@ internal partial class Module1
         return _Newsize > 0;
     }
 
-    internal static unsafe std.wstring* zt(std.wstring* t, std.wstring* _Right, uint _Roff, uint _Count)
+    internal static unsafe std.wstring* AssignWString(std.wstring* t, std.wstring* _Right, uint _Roff, uint _Count)
     {
         uint size = (uint)(*(int*)((nint)((void*)_Right) + 16));
         if (_Roff > size)
@@ -66,35 +66,35 @@ internal partial class Module1
         uint count = (_Count < size - _Roff) ? _Count : (size - _Roff);
         if (t == _Right)
         {
-            CharTraitsMove(bbp(t), bbp(t) + _Roff, count);
+            CharTraitsMove(WStringData(t), WStringData(t) + _Roff, count);
             SetWStringSize(t, count);
         }
-        else if (zw(t, count, false))
+        else if (WStringGrow(t, count, false))
         {
-            CharTraitsMove(bbp(t), bbp(_Right) + _Roff, count);
+            CharTraitsMove(WStringData(t), WStringData(_Right) + _Roff, count);
             SetWStringSize(t, count);
         }
 
         return t;
     }
 
-    internal static unsafe std.wstring* zt(std.wstring* t, char* _Ptr, uint _Count)
+    internal static unsafe std.wstring* AssignWString(std.wstring* t, char* _Ptr, uint _Count)
     {
         if (WStringInside(t, _Ptr))
         {
-            return zt(t, t, (uint)(_Ptr - bbp(t)), _Count);
+            return AssignWString(t, t, (uint)(_Ptr - WStringData(t)), _Count);
         }
 
-        if (zw(t, _Count, false))
+        if (WStringGrow(t, _Count, false))
         {
-            CharTraitsMove(bbp(t), _Ptr, _Count);
+            CharTraitsMove(WStringData(t), _Ptr, _Count);
             SetWStringSize(t, _Count);
         }
 
         return t;
     }
 
-    internal static unsafe std.wstring* zq(std.wstring* t, std.wstring* _Right, uint _Roff, uint _Count)
+    internal static unsafe std.wstring* AppendWString(std.wstring* t, std.wstring* _Right, uint _Roff, uint _Count)
     {
         uint size = (uint)(*(int*)((nint)((void*)_Right) + 16));
         if (_Roff > size)
@@ -104,33 +104,33 @@ internal partial class Module1
 
         uint count = (_Count < size - _Roff) ? _Count : (size - _Roff);
         uint oldSize = (uint)(*(int*)((nint)((void*)t) + 16));
-        if (count > 0 && zw(t, oldSize + count, false))
+        if (count > 0 && WStringGrow(t, oldSize + count, false))
         {
-            CharTraitsMove(bbp(t) + oldSize, bbp(_Right) + _Roff, count);
+            CharTraitsMove(WStringData(t) + oldSize, WStringData(_Right) + _Roff, count);
             SetWStringSize(t, oldSize + count);
         }
 
         return t;
     }
 
-    internal static unsafe std.wstring* zq(std.wstring* t, char* _Ptr, uint _Count)
+    internal static unsafe std.wstring* AppendWString(std.wstring* t, char* _Ptr, uint _Count)
     {
         if (WStringInside(t, _Ptr))
         {
-            return zq(t, t, (uint)(_Ptr - bbp(t)), _Count);
+            return AppendWString(t, t, (uint)(_Ptr - WStringData(t)), _Count);
         }
 
         uint oldSize = (uint)(*(int*)((nint)((void*)t) + 16));
-        if (_Count > 0 && zw(t, oldSize + _Count, false))
+        if (_Count > 0 && WStringGrow(t, oldSize + _Count, false))
         {
-            CharTraitsMove(bbp(t) + oldSize, _Ptr, _Count);
+            CharTraitsMove(WStringData(t) + oldSize, _Ptr, _Count);
             SetWStringSize(t, oldSize + _Count);
         }
 
         return t;
     }
 
-    internal static unsafe int adw(std.wstring* t, uint _Off, uint _N0, char* _Ptr, uint _Count)
+    internal static unsafe int WStringCompare(std.wstring* t, uint _Off, uint _N0, char* _Ptr, uint _Count)
     {
         uint size = (uint)(*(int*)((nint)((void*)t) + 16));
         if (_Off > size)
@@ -143,7 +143,7 @@ internal partial class Module1
             _N0 = size - _Off;
         }
 
-        int result = CharTraitsCompare(bbp(t) + _Off, _Ptr, (_N0 < _Count) ? _N0 : _Count);
+        int result = CharTraitsCompare(WStringData(t) + _Off, _Ptr, (_N0 < _Count) ? _N0 : _Count);
         if (result != 0)
         {
             return result;
@@ -152,13 +152,13 @@ internal partial class Module1
         return (_N0 < _Count) ? (-1) : ((_N0 == _Count) ? 0 : 1);
     }
 
-    internal static unsafe std.wstring* adu(std.wstring* t, uint _Off, uint _N0, char* _Ptr, uint _Count)
+    internal static unsafe std.wstring* WStringReplace(std.wstring* t, uint _Off, uint _N0, char* _Ptr, uint _Count)
     {
         if (WStringInside(t, _Ptr))
         {
             std.wstring copy;
-            ConstructWString(&copy, t, (uint)(_Ptr - bbp(t)), _Count);
-            adu(t, _Off, _N0, bbp(&copy), (uint)(*(int*)((nint)((void*)&copy) + 16)));
+            ConstructWString(&copy, t, (uint)(_Ptr - WStringData(t)), _Count);
+            WStringReplace(t, _Off, _N0, WStringData(&copy), (uint)(*(int*)((nint)((void*)&copy) + 16)));
             ResetWString(&copy);
             return t;
         }
@@ -178,24 +178,24 @@ internal partial class Module1
         uint newSize = size + _Count - _N0;
         if (_Count < _N0)
         {
-            CharTraitsMove(bbp(t) + _Off + _Count, bbp(t) + _Off + _N0, tail);
+            CharTraitsMove(WStringData(t) + _Off + _Count, WStringData(t) + _Off + _N0, tail);
         }
 
-        if ((_Count > 0 || _N0 > 0) && zw(t, newSize, false))
+        if ((_Count > 0 || _N0 > 0) && WStringGrow(t, newSize, false))
         {
             if (_N0 < _Count)
             {
-                CharTraitsMove(bbp(t) + _Off + _Count, bbp(t) + _Off + _N0, tail);
+                CharTraitsMove(WStringData(t) + _Off + _Count, WStringData(t) + _Off + _N0, tail);
             }
 
-            CharTraitsMove(bbp(t) + _Off, _Ptr, _Count);
+            CharTraitsMove(WStringData(t) + _Off, _Ptr, _Count);
             SetWStringSize(t, newSize);
         }
 
         return t;
     }
 
-    internal static unsafe std.@string* acs(std.@string* t, sbyte* _Ptr, uint _Count)
+    internal static unsafe std.@string* StringAssign(std.@string* t, sbyte* _Ptr, uint _Count)
     {
         uint capacity = (uint)(*(int*)((nint)((void*)t) + 20));
         sbyte* data = (capacity >= 16) ? ((sbyte**)t)[0] : ((sbyte*)t);
@@ -224,19 +224,14 @@ internal partial class Module1
         return t;
     }
 
-    internal static unsafe std.@string* act(std.@string* t, sbyte* _Ptr, uint _Count)
-    {
-        return acs(t, _Ptr, _Count);
-    }
-
-    internal static unsafe int adg(StdCString* t, char ch, int iStart)
+    internal static unsafe int CStringFind(StdCString* t, char ch, int iStart)
     {
         return (int)WStringFind((std.wstring*)t, &ch, (uint)iStart, 1u);
     }
 
-    internal static unsafe StdCString* adr(StdCString* t)
+    internal static unsafe StdCString* CStringTrimLeft(StdCString* t)
     {
-        char* data = bbp((std.wstring*)t);
+        char* data = WStringData((std.wstring*)t);
         uint size = (uint)(*(int*)((nint)((void*)t) + 16));
         uint count = 0;
         while (count < size && char.IsWhiteSpace(data[count]))
@@ -244,13 +239,13 @@ internal partial class Module1
             count++;
         }
 
-        zt((std.wstring*)t, (std.wstring*)t, count, uint.MaxValue);
+        AssignWString((std.wstring*)t, (std.wstring*)t, count, uint.MaxValue);
         return t;
     }
 
-    internal static unsafe StdCString* adq(StdCString* t)
+    internal static unsafe StdCString* CStringTrimRight(StdCString* t)
     {
-        char* data = bbp((std.wstring*)t);
+        char* data = WStringData((std.wstring*)t);
         uint size = (uint)(*(int*)((nint)((void*)t) + 16));
         while (size > 0 && char.IsWhiteSpace(data[size - 1]))
         {
@@ -261,14 +256,14 @@ internal partial class Module1
         return t;
     }
 
-    internal static unsafe TCsvGridW* aar(TCsvGridW* dest, TCsvGridW* src)
+    internal static unsafe TCsvGridW* GridConstruct(TCsvGridW* dest, TCsvGridW* src)
     {
         ConstructWString((std.wstring*)dest, (std.wstring*)src);
         ConstructWString((std.wstring*)((nint)((void*)dest) + 28), (std.wstring*)((nint)((void*)src) + 28));
         return dest;
     }
 
-    internal static unsafe void aax(TCsvGridW* t)
+    internal static unsafe void GridDestroy(TCsvGridW* t)
     {
         ResetWString((std.wstring*)t);
         ResetWString((std.wstring*)((nint)((void*)t) + 28));
@@ -296,7 +291,7 @@ internal partial class Module1
         *(int*)((nint)t + 8) = (int)buffer + (int)bytes;
     }
 
-    internal static unsafe void abm(std.GridVector* t, uint _Count)
+    internal static unsafe void GridVectorReserve(std.GridVector* t, uint _Count)
     {
         uint capacity = VectorGrowTo(t, _Count, 56);
         if (capacity != 0)
@@ -308,7 +303,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void ahe(std.CardVector* t, uint _Count)
+    internal static unsafe void CardVectorReserve(std.CardVector* t, uint _Count)
     {
         uint capacity = VectorGrowTo(t, _Count, 4);
         if (capacity != 0)
@@ -320,7 +315,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void aii(std.PairVector* t, uint _Count)
+    internal static unsafe void PairVectorReserve(std.PairVector* t, uint _Count)
     {
         uint capacity = VectorGrowTo(t, _Count, 4);
         if (capacity != 0)
@@ -333,7 +328,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void aql(std.ItemVector* t, uint _Count)
+    internal static unsafe void ItemVectorReserve(std.ItemVector* t, uint _Count)
     {
         uint capacity = VectorGrowTo(t, _Count, 4);
         if (capacity != 0)
@@ -345,7 +340,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void aqm(std.AddressVector* t, uint _Count)
+    internal static unsafe void AddressVectorReserve(std.AddressVector* t, uint _Count)
     {
         uint capacity = VectorGrowTo(t, _Count, 4);
         if (capacity != 0)
@@ -357,7 +352,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void arm(std.CStringVector* t, uint _Count)
+    internal static unsafe void CStringVectorReserve(std.CStringVector* t, uint _Count)
     {
         uint capacity = VectorGrowTo(t, _Count, 32);
         if (capacity != 0)
@@ -369,7 +364,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe TCsvGridW* abw(TCsvGridW* _First, TCsvGridW* _Last, TCsvGridW* _Dest, std.GridAllocator* _Al, int __unnamed004, std._Nonscalar_ptr_iterator_tag __unnamed005)
+    internal static unsafe TCsvGridW* GridUninitializedMove(TCsvGridW* _First, TCsvGridW* _Last, TCsvGridW* _Dest, std.GridAllocator* _Al, int __unnamed004, std._Nonscalar_ptr_iterator_tag __unnamed005)
     {
         for (; _First != _Last; _First++, _Dest++)
         {
@@ -379,7 +374,7 @@ internal partial class Module1
         return _Dest;
     }
 
-    internal static unsafe std.wstring* aiy(std.wstring* _First, std.wstring* _Last, std.wstring* _Dest, std.WStringAllocator* _Al, int __unnamed004, std._Nonscalar_ptr_iterator_tag __unnamed005)
+    internal static unsafe std.wstring* WStringUninitializedMove(std.wstring* _First, std.wstring* _Last, std.wstring* _Dest, std.WStringAllocator* _Al, int __unnamed004, std._Nonscalar_ptr_iterator_tag __unnamed005)
     {
         for (; _First != _Last; _First++, _Dest++)
         {
@@ -389,25 +384,25 @@ internal partial class Module1
         return _Dest;
     }
 
-    internal static unsafe StdCString* arx(StdCString* _First, StdCString* _Last, StdCString* _Dest, std.CStringAllocator* _Al, int __unnamed004, std._Nonscalar_ptr_iterator_tag __unnamed005)
+    internal static unsafe StdCString* CStringUninitializedMove(StdCString* _First, StdCString* _Last, StdCString* _Dest, std.CStringAllocator* _Al, int __unnamed004, std._Nonscalar_ptr_iterator_tag __unnamed005)
     {
         for (; _First != _Last; _First++, _Dest++)
         {
-            arr(_Al, _Dest, _First);
+            CStringAllocatorConstruct(_Al, _Dest, _First);
         }
 
         return _Dest;
     }
 
-    internal static unsafe void arr(std.CStringAllocator* _Alval, StdCString* _Pdest, StdCString* _Src)
+    internal static unsafe void CStringAllocatorConstruct(std.CStringAllocator* _Alval, StdCString* _Pdest, StdCString* _Src)
     {
         if (_Pdest != null)
         {
-            arw(_Pdest, _Src);
+            CStringConstruct(_Pdest, _Src);
         }
     }
 
-    internal static unsafe StdCString* arw(StdCString* t, StdCString* x)
+    internal static unsafe StdCString* CStringConstruct(StdCString* t, StdCString* x)
     {
         *(int*)((nint)((void*)t) + 20) = 7;
         *(int*)((nint)((void*)t) + 16) = 0;
@@ -415,7 +410,7 @@ internal partial class Module1
         return CStringAssign(t, x);
     }
 
-    internal static unsafe void arv(StdCString* _First, StdCString* _Last, std.CStringAllocator* _Al, std._Nonscalar_ptr_iterator_tag __unnamed003)
+    internal static unsafe void CStringDestroyRange(StdCString* _First, StdCString* _Last, std.CStringAllocator* _Al, std._Nonscalar_ptr_iterator_tag __unnamed003)
     {
         for (; _First != _Last; _First++)
         {
@@ -424,7 +419,7 @@ internal partial class Module1
     }
 
     // CSimpleStringT::Fork: the string's characters, shared with others, get a data block of its own.
-    internal static unsafe void axq(ATL.CSimpleStringT* t, int nLength)
+    internal static unsafe void AtlStringFork(ATL.CSimpleStringT* t, int nLength)
     {
         ATL.CStringData* data = (ATL.CStringData*)(*(int*)t - 16);
         int oldLength = *(int*)((nint)((void*)data) + 4);
@@ -448,7 +443,7 @@ internal partial class Module1
     }
 
     // CSimpleStringT::Reallocate: the string's own data block grows to hold nLength characters.
-    internal static unsafe void axr(ATL.CSimpleStringT* t, int nLength)
+    internal static unsafe void AtlStringReallocate(ATL.CSimpleStringT* t, int nLength)
     {
         ATL.CStringData* data = (ATL.CStringData*)(*(int*)t - 16);
         if (*(int*)((nint)((void*)data) + 8) >= nLength || nLength <= 0)
@@ -467,7 +462,7 @@ internal partial class Module1
         *(int*)t = (int)newData + 16;
     }
 
-    internal static void afa(int hr)
+    internal static void AtlThrow(int hr)
     {
         throw Marshal.GetExceptionForHR(hr);
     }

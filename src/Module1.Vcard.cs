@@ -19,13 +19,13 @@ using System;
 // - Decoding (56): +0 input (string, quoted-printable), +28 output (string, the decoded bytes).
 internal partial class Module1
 {
-    internal static unsafe MultiContactVcardImpl* agq(MultiContactVcardImpl* t)
+    internal static unsafe MultiContactVcardImpl* MultiContactConstruct(MultiContactVcardImpl* t)
     {
         *t = default;
         return t;
     }
 
-    internal static unsafe NAME_VALUE_PAIR* aho(std.PairVector* t, char* name)
+    internal static unsafe NAME_VALUE_PAIR* PairVectorFind(std.PairVector* t, char* name)
     {
         for (int* slot = (int*)(*(int*)t); slot != (int*)(*(int*)((nint)((void*)t) + 4)); slot++)
         {
@@ -38,13 +38,8 @@ internal partial class Module1
         return null;
     }
 
-    internal static unsafe NAME_VALUE_PAIR* asj(std.PairVector* t, char* name)
-    {
-        return aho(t, name);
-    }
-
     // The parameters as NAME=VALUE;NAME=VALUE, in memory of _wcsdup's that the caller frees.
-    internal static unsafe char* asi(std.PairVector* t)
+    internal static unsafe char* PairVectorJoin(std.PairVector* t)
     {
         std.wstring text = default;
         *(int*)((nint)((void*)&text) + 20) = 7;
@@ -53,32 +48,32 @@ internal partial class Module1
         {
             if (*(int*)((nint)((void*)&text) + 16) != 0)
             {
-                zq(&text, &semicolon, 1u);
+                AppendWString(&text, &semicolon, 1u);
             }
 
             AppendChars(&text, (char*)(*slot));
-            zq(&text, &equals, 1u);
+            AppendWString(&text, &equals, 1u);
             AppendChars(&text, (char*)(*slot + 512));
         }
 
-        char* result = _wcsdup(bbp(&text));
+        char* result = _wcsdup(WStringData(&text));
         ResetWString(&text);
         return result;
     }
 
     // Hands the item the factory made to the card being read: to its list of items, to its slot when it
     // has one (a copy), and as a new address when it is an ADR.
-    internal static unsafe void ahu(TypeFactory* t, vCardItem* item)
+    internal static unsafe void TypeFactoryAddItem(TypeFactory* t, vCardItem* item)
     {
         vCardImpl* card = (vCardImpl*)(*(int*)t);
         ItemVectorPushBack((std.ItemVector*)((nint)((void*)card) + 1860), (vCardItemImpl**)&item);
-        char* name = bbp((std.wstring*)((nint)((void*)item) + 4));
+        char* name = WStringData((std.wstring*)((nint)((void*)item) + 4));
         string key = new string(name).ToUpperInvariant();
         if (key == "ADR")
         {
             vCardAddressImpl* address = (vCardAddressImpl*)@new(376u);
             *address = default;
-            ase((vCardItemImpl*)address, name, bbp((std.wstring*)((nint)((void*)item) + 32)), bbp((std.wstring*)((nint)((void*)item) + 88)));
+            ItemConstruct((vCardItemImpl*)address, name, WStringData((std.wstring*)((nint)((void*)item) + 32)), WStringData((std.wstring*)((nint)((void*)item) + 88)));
             for (int offset = 200; offset < 376; offset += 28)
             {
                 *(int*)((nint)((void*)address) + offset) = 7;
@@ -102,10 +97,10 @@ internal partial class Module1
         vCardItemImpl* target = (vCardItemImpl*)((nint)((void*)card) + slot);
         for (int offset = 4; offset < 144; offset += 28)
         {
-            zt((std.wstring*)((nint)((void*)target) + offset), (std.wstring*)((nint)((void*)item) + offset), 0u, uint.MaxValue);
+            AssignWString((std.wstring*)((nint)((void*)target) + offset), (std.wstring*)((nint)((void*)item) + offset), 0u, uint.MaxValue);
         }
 
-        PairVectorParse((std.PairVector*)(*(int*)((nint)((void*)target) + 144)), bbp((std.wstring*)((nint)((void*)target) + 88)));
+        PairVectorParse((std.PairVector*)(*(int*)((nint)((void*)target) + 144)), WStringData((std.wstring*)((nint)((void*)target) + 88)));
         if (slot == 152 || slot == 972)
         {
             ItemSplitValue(target, (slot == 152) ? 5 : 2);
@@ -127,7 +122,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe vCardItemImpl* ase(vCardItemImpl* t, char* typeName, char* value, char* text)
+    internal static unsafe vCardItemImpl* ItemConstruct(vCardItemImpl* t, char* typeName, char* value, char* text)
     {
         ConstructWString((std.wstring*)((nint)((void*)t) + 4), typeName);
         ConstructWString((std.wstring*)((nint)((void*)t) + 32), value);
@@ -145,7 +140,7 @@ internal partial class Module1
         return t;
     }
 
-    internal static unsafe int aco(CStringLinePicker* t, StdCString* line)
+    internal static unsafe int LinePickerPickLine(CStringLinePicker* t, StdCString* line)
     {
         uint start = (uint)(*(int*)((nint)((void*)t) + 36));
         uint size = (uint)(*(int*)((nint)((void*)t) + 16));
@@ -163,16 +158,16 @@ internal partial class Module1
 
         *(int*)((nint)((void*)t) + 32) = (int)start;
         *(int*)((nint)((void*)t) + 36) = (int)(end + 1);
-        if (end > start && bbp((std.wstring*)t)[end - 1] == '\r')
+        if (end > start && WStringData((std.wstring*)t)[end - 1] == '\r')
         {
             end--;
         }
 
-        zt((std.wstring*)line, (std.wstring*)t, start, end - start);
+        AssignWString((std.wstring*)line, (std.wstring*)t, start, end - start);
         return 1;
     }
 
-    internal static unsafe void aes(Decoding* t, byte** buffer, uint* size)
+    internal static unsafe void DecodingDecode(Decoding* t, byte** buffer, uint* size)
     {
         uint length = (uint)(*(int*)((nint)((void*)t) + 16));
         byte* input = ((*(uint*)((nint)((void*)t) + 20)) >= 16) ? ((byte**)t)[0] : ((byte*)t);
@@ -199,13 +194,13 @@ internal partial class Module1
         }
 
         std.@string* decoded = (std.@string*)((nint)((void*)t) + 28);
-        acs(decoded, (sbyte*)output, count);
+        StringAssign(decoded, (sbyte*)output, count);
         DeleteBuffer(output);
         *buffer = ((*(uint*)((nint)((void*)decoded) + 20)) >= 16) ? ((byte**)decoded)[0] : ((byte*)decoded);
         *size = count + 1;
     }
 
-    internal static unsafe void aex(Encoding* t, byte* data, uint size)
+    internal static unsafe void EncodingEncode(Encoding* t, byte* data, uint size)
     {
         sbyte* output = (sbyte*)NewBuffer((size + 2) / 3 * 4 + 1);
         uint count = 0;
@@ -221,14 +216,14 @@ internal partial class Module1
             }
         }
 
-        acs((std.@string*)((nint)((void*)t) + 28), output, count);
+        StringAssign((std.@string*)((nint)((void*)t) + 28), output, count);
         DeleteBuffer(output);
     }
 
     internal static unsafe byte* DecodeBase64(std.wstring* text, uint* size)
     {
         uint length = (uint)(*(int*)((nint)((void*)text) + 16));
-        char* data = bbp(text);
+        char* data = WStringData(text);
         byte* buffer = (byte*)NewBuffer(length / 4 * 3 + 3);
         uint bits = 0, count = 0;
         int pending = 0;
@@ -287,7 +282,7 @@ internal partial class Module1
                 *value = '\0';
                 PairAppend(name, (equals == end) ? type : text, (equals == end) ? type + 4 : equals);
                 PairAppend(value, (equals == end) ? text : equals + 1, end);
-                NAME_VALUE_PAIR* existing = aho(t, name);
+                NAME_VALUE_PAIR* existing = PairVectorFind(t, name);
                 if (existing != null)
                 {
                     char* joined = (char*)((nint)((void*)existing) + 512);
@@ -332,7 +327,7 @@ internal partial class Module1
                 end = size;
             }
 
-            zt((std.wstring*)((nint)((void*)t) + 180 + index * 28), value, start, end - start);
+            AssignWString((std.wstring*)((nint)((void*)t) + 180 + index * 28), value, start, end - start);
             start = (end < size) ? end + 1 : size;
         }
     }
@@ -343,7 +338,7 @@ internal partial class Module1
         char empty = '\0';
         foreach (int slot in new[] { 4, 152, 528, 676, 824, 972, 1208, 1356, 1548, 1696 })
         {
-            ase((vCardItemImpl*)((nint)((void*)t) + slot), &empty, &empty, &empty);
+            ItemConstruct((vCardItemImpl*)((nint)((void*)t) + slot), &empty, &empty, &empty);
         }
 
         for (int offset = 352; offset < 472; offset += 28)
@@ -361,13 +356,13 @@ internal partial class Module1
         return (vCardImpl*)(*(int*)((index * 4) + *(int*)((nint)((void*)t) + 4)));
     }
 
-    // Reads the vCards of the file at szFilePath (in any encoding aby reads) into t, a vCardImpl for
-    // each BEGIN:VCARD to END:VCARD. Returns 0 when the file cannot be opened.
+    // Reads the vCards of the file at szFilePath (in any encoding ReadTextFile reads) into t, a vCardImpl
+    // for each BEGIN:VCARD to END:VCARD. Returns 0 when the file cannot be opened.
     internal static unsafe int MultiContactLoadFile(MultiContactVcardImpl* t, char* szFilePath)
     {
         CStringLinePicker picker = default;
         *(int*)((nint)((void*)&picker) + 20) = 7;
-        if (aby(szFilePath, (std.wstring*)&picker) == 0)
+        if (ReadTextFile(szFilePath, (std.wstring*)&picker) == 0)
         {
             return 0;
         }
@@ -384,21 +379,21 @@ internal partial class Module1
         char semicolon = ';', dot = '.', empty = '\0';
         fixed (char* begin = "BEGIN", end = "END", encodingName = "ENCODING", quotedPrintable = "QUOTED-PRINTABLE", newline = "\r\n")
         {
-            while (aco(&picker, &line) != 0)
+            while (LinePickerPickLine(&picker, &line) != 0)
             {
                 // vCard 3.0 folding: a line that starts with a space or a tab goes on the line before.
-                while (aco(&picker, &next) != 0)
+                while (LinePickerPickLine(&picker, &next) != 0)
                 {
-                    if (*(int*)((nint)((void*)&next) + 16) == 0 || (*bbp((std.wstring*)&next) != ' ' && *bbp((std.wstring*)&next) != '\t'))
+                    if (*(int*)((nint)((void*)&next) + 16) == 0 || (*WStringData((std.wstring*)&next) != ' ' && *WStringData((std.wstring*)&next) != '\t'))
                     {
                         LinePickerRewind(&picker);
                         break;
                     }
 
-                    zq((std.wstring*)&line, (std.wstring*)&next, 1u, uint.MaxValue);
+                    AppendWString((std.wstring*)&line, (std.wstring*)&next, 1u, uint.MaxValue);
                 }
 
-                int colon = adg(&line, ':', 0);
+                int colon = CStringFind(&line, ':', 0);
                 if (colon < 0)
                 {
                     continue;
@@ -411,22 +406,22 @@ internal partial class Module1
                 SetWStringSize((std.wstring*)((nint)((void*)&factory) + 28), 0u);
                 if (parameters != uint.MaxValue)
                 {
-                    zt((std.wstring*)((nint)((void*)&factory) + 28), &name, parameters + 1, uint.MaxValue);
+                    AssignWString((std.wstring*)((nint)((void*)&factory) + 28), &name, parameters + 1, uint.MaxValue);
                     SetWStringSize(&name, parameters);
                 }
 
                 uint group = WStringFind(&name, &dot, 0u, 1u);
                 if (group != uint.MaxValue)
                 {
-                    zt(&name, &name, group + 1, uint.MaxValue);
+                    AssignWString(&name, &name, group + 1, uint.MaxValue);
                 }
 
-                if (_wcsicmp(bbp(&name), begin) == 0)
+                if (_wcsicmp(WStringData(&name), begin) == 0)
                 {
                     card = CardConstruct((vCardImpl*)@new(1876u));
                     *(int*)&factory = (int)card;
                 }
-                else if (_wcsicmp(bbp(&name), end) == 0 && card != null)
+                else if (_wcsicmp(WStringData(&name), end) == 0 && card != null)
                 {
                     CardVectorPushBack((std.CardVector*)((nint)((void*)t) + 4), &card);
                     card = null;
@@ -434,13 +429,13 @@ internal partial class Module1
                 }
                 else if (card != null)
                 {
-                    PairVectorParse(pairs, bbp((std.wstring*)((nint)((void*)&factory) + 28)));
+                    PairVectorParse(pairs, WStringData((std.wstring*)((nint)((void*)&factory) + 28)));
                     char* encoding = TypeFactoryGetParam(&factory, encodingName);
                     if (encoding != null && _wcsicmp(encoding, quotedPrintable) == 0)
                     {
                         // A value ending in '=' goes on (a soft line break) on the lines PickFoldedLine gives.
                         while (*(int*)((nint)((void*)&value) + 16) != 0 &&
-                            bbp(&value)[*(int*)((nint)((void*)&value) + 16) - 1] == '=' && PickFoldedLine(&picker, &next) != 0)
+                            WStringData(&value)[*(int*)((nint)((void*)&value) + 16) - 1] == '=' && PickFoldedLine(&picker, &next) != 0)
                         {
                             AppendChars(&value, newline);
                             OperatorPlusAssign(&value, (std.wstring*)&next);
@@ -449,7 +444,7 @@ internal partial class Module1
                         DecodeQuotedPrintable(&factory, &value);
                     }
 
-                    TypeFactoryCreateItem(&factory, bbp(&name), bbp(&value));
+                    TypeFactoryCreateItem(&factory, WStringData(&name), WStringData(&value));
                 }
 
                 ResetWString(&name);
@@ -475,15 +470,15 @@ internal partial class Module1
         *(int*)((nint)((void*)&decoding) + 20) = 15;
         *(int*)((nint)((void*)&decoding) + 48) = 15;
         WideToAscii narrow;
-        WideToAsciiConstruct(&narrow, bbp(value), 65001u);
-        acs((std.@string*)&decoding, (sbyte*)(*(int*)&narrow), (uint)lstrlenA((sbyte*)(*(int*)&narrow)));
+        WideToAsciiConstruct(&narrow, WStringData(value), 65001u);
+        StringAssign((std.@string*)&decoding, (sbyte*)(*(int*)&narrow), (uint)lstrlenA((sbyte*)(*(int*)&narrow)));
         WideToAsciiDestroy(&narrow);
         byte* data;
         uint size;
         DecodingGetData(&decoding, &data, &size);
         CharsetUtf8 charset;
         CharsetConstruct(&charset);
-        acs((std.@string*)((nint)((void*)&charset) + 4), (sbyte*)data, size);
+        StringAssign((std.@string*)((nint)((void*)&charset) + 4), (sbyte*)data, size);
         fixed (char* charsetName = "CHARSET", utf8 = "UTF-8")
         {
             char* name = TypeFactoryGetParam(factory, charsetName);
@@ -497,7 +492,7 @@ internal partial class Module1
             }
         }
 
-        zt(value, (std.wstring*)((nint)((void*)&charset) + 88), 0u, uint.MaxValue);
+        AssignWString(value, (std.wstring*)((nint)((void*)&charset) + 88), 0u, uint.MaxValue);
         CharsetDestroy(&charset);
         StringTidy((std.@string*)&decoding);
         StringTidy((std.@string*)((nint)((void*)&decoding) + 28));

@@ -669,7 +669,7 @@ internal partial class Module1
         *(int*)((nint)((void*)t) + 20) = 7;
         *(int*)((nint)((void*)t) + 16) = 0;
         *(short*)t = 0;
-        zt(t, _Right, 0u, uint.MaxValue);
+        AssignWString(t, _Right, 0u, uint.MaxValue);
         return t;
     }
 
@@ -689,7 +689,7 @@ internal partial class Module1
         }
 
         uint length = (uint)((int)((nint)((void*)end) - (nint)((void*)_Ptr)) >> 1);
-        zt(t, _Ptr, length);
+        AssignWString(t, _Ptr, length);
         return t;
     }
 
@@ -718,7 +718,7 @@ internal partial class Module1
         }
 
         uint length = (uint)((int)((nint)((void*)end) - (nint)((void*)_Ptr)) >> 1);
-        return zt(t, _Ptr, length);
+        return AssignWString(t, _Ptr, length);
     }
 
     internal static unsafe std.wstring* AppendChars(std.wstring* t, char* _Ptr)
@@ -734,7 +734,7 @@ internal partial class Module1
         }
 
         uint length = (uint)((int)((nint)((void*)end) - (nint)((void*)_Ptr)) >> 1);
-        return zq(t, _Ptr, length);
+        return AppendWString(t, _Ptr, length);
     }
 
     internal static unsafe std.wstring* MoveAssignWString(std.wstring* t, std.wstring* _Right)
@@ -821,19 +821,19 @@ internal partial class Module1
 
     internal static unsafe int CsvReaderOpen(CCsvFileReaderEx* t, char* szFilePath)
     {
-        return (aby(szFilePath, (std.wstring*)t) != 0) ? 1 : 0;
+        return (ReadTextFile(szFilePath, (std.wstring*)t) != 0) ? 1 : 0;
     }
 
     internal static unsafe StdCString* CStringAssign(StdCString* t, StdCString* x)
     {
-        zt((std.wstring*)t, (std.wstring*)x, 0u, uint.MaxValue);
+        AssignWString((std.wstring*)t, (std.wstring*)x, 0u, uint.MaxValue);
         *(int*)((nint)((void*)t) + 28) = *(int*)((nint)((void*)x) + 28);
         return t;
     }
 
     internal static unsafe std.wstring* OperatorPlusAssign(std.wstring* t, std.wstring* _Right)
     {
-        return zq(t, _Right, 0u, uint.MaxValue);
+        return AppendWString(t, _Right, 0u, uint.MaxValue);
     }
 
     internal static unsafe int CharTraitsCompare(char* _First1, char* _First2, uint _Count)
@@ -901,7 +901,7 @@ internal partial class Module1
         *(int*)((nint)((void*)t) + 20) = 7;
         *(int*)((nint)((void*)t) + 16) = 0;
         *(short*)t = 0;
-        zt(t, _Right, _Roff, _Count);
+        AssignWString(t, _Right, _Roff, _Count);
         return t;
     }
 
@@ -920,7 +920,7 @@ internal partial class Module1
         {
             if ((int)last == (*(int*)((nint)((void*)t) + 8)))
             {
-                abm(t, 1u);
+                GridVectorReserve(t, 1u);
             }
 
             TCsvGridW* destination;
@@ -934,7 +934,7 @@ internal partial class Module1
                 }
                 else
                 {
-                    aar(destination, _Val);
+                    GridConstruct(destination, _Val);
                     constructed = true;
                 }
             }
@@ -953,7 +953,7 @@ internal partial class Module1
         nint index = ((nint)_Val - *(int*)t) / 56;
         if ((int)last == (*(int*)((nint)((void*)t) + 8)))
         {
-            abm(t, 1u);
+            GridVectorReserve(t, 1u);
         }
 
         TCsvGridW* source = (TCsvGridW*)((index * 56) + (*(int*)t));
@@ -968,7 +968,7 @@ internal partial class Module1
             }
             else
             {
-                aar(target, source);
+                GridConstruct(target, source);
                 done = true;
             }
         }
@@ -1059,7 +1059,7 @@ internal partial class Module1
             {
                 do
                 {
-                    aax(current);
+                    GridDestroy(current);
                     current = (TCsvGridW*)((nint)((void*)current) + 56);
                 }
                 while ((nint)current != (nint)last);
@@ -1090,7 +1090,7 @@ internal partial class Module1
             }
             else
             {
-                aar(_Pdest, _Src);
+                GridConstruct(_Pdest, _Src);
                 constructed = true;
             }
         }
@@ -1105,7 +1105,7 @@ internal partial class Module1
 
     internal static unsafe TCsvGridW* GridVectorUmove(std.GridVector* t, TCsvGridW* _First, TCsvGridW* _Last, TCsvGridW* _Ptr)
     {
-        return abw(_First, _Last, _Ptr, (std.GridAllocator*)((nint)((void*)t) + 12), 0, default(std._Nonscalar_ptr_iterator_tag));
+        return GridUninitializedMove(_First, _Last, _Ptr, (std.GridAllocator*)((nint)((void*)t) + 12), 0, default(std._Nonscalar_ptr_iterator_tag));
     }
 
     internal static unsafe std.wstring* OperatorPlusAssign(std.wstring* t, char* _Ptr)
@@ -1121,7 +1121,7 @@ internal partial class Module1
         }
 
         uint length = (uint)((int)((nint)((void*)end) - (nint)((void*)_Ptr)) >> 1);
-        return zq(t, _Ptr, length);
+        return AppendWString(t, _Ptr, length);
     }
 
     internal static unsafe void WStringReserve(std.wstring* t, uint _Newcap)
@@ -1130,7 +1130,7 @@ internal partial class Module1
         if (size <= _Newcap && (*(uint*)((nint)((void*)t) + 20)) != _Newcap)
         {
             uint oldSize = size;
-            if (zw(t, _Newcap, true))
+            if (WStringGrow(t, _Newcap, true))
             {
                 *(int*)((nint)((void*)t) + 16) = (int)oldSize;
                 char* data = ((*(uint*)((nint)((void*)t) + 20)) >= 8) ? ((char**)t)[0] : ((char*)t);
@@ -1145,8 +1145,8 @@ internal partial class Module1
         {
             do
             {
-                zt((std.wstring*)_Dest, (std.wstring*)_First, 0u, uint.MaxValue);
-                zt((std.wstring*)((nint)((void*)_Dest) + 28), (std.wstring*)((nint)((void*)_First) + 28), 0u, uint.MaxValue);
+                AssignWString((std.wstring*)_Dest, (std.wstring*)_First, 0u, uint.MaxValue);
+                AssignWString((std.wstring*)((nint)((void*)_Dest) + 28), (std.wstring*)((nint)((void*)_First) + 28), 0u, uint.MaxValue);
                 _Dest = (TCsvGridW*)((nint)((void*)_Dest) + 56);
                 _First = (TCsvGridW*)((nint)((void*)_First) + 56);
             }
@@ -1160,24 +1160,24 @@ internal partial class Module1
     }
     internal static unsafe int LCSV_GetColumnCount()
     {
-        if (fz == null)
+        if (csvLine == null)
         {
             return 0;
         }
 
-        return CsvLineColumnCount(fz);
+        return CsvLineColumnCount(csvLine);
     }
 
     internal static unsafe int LCSV_GetColumnText(int iColumnIndex, char* buffer, int bufferSize)
     {
-        if (fz == null)
+        if (csvLine == null)
         {
             return 0;
         }
 
         if (iColumnIndex >= 0)
         {
-            return (CsvLineColumnCount(fz) > iColumnIndex && CsvLineGetColumnText(fz, iColumnIndex, buffer, bufferSize, false)) ? 1 : 0;
+            return (CsvLineColumnCount(csvLine) > iColumnIndex && CsvLineGetColumnText(csvLine, iColumnIndex, buffer, bufferSize, false)) ? 1 : 0;
         }
 
         return 0;
@@ -1185,22 +1185,22 @@ internal partial class Module1
 
     internal static unsafe int LCSV_GetLineText(char* buffer, int bufferSize)
     {
-        if (fz == null)
+        if (csvLine == null)
         {
             return 0;
         }
 
-        abf(fz, buffer, bufferSize, true);
+        CsvLineGetText(csvLine, buffer, bufferSize, true);
         return 1;
     }
 
-    internal static unsafe int LCSV_SetColumnText(int iColumnText, char* lpszDisplayText)
+    internal static unsafe int LCSV_SetColumnText(int iColumnIndex, char* lpszDisplayText)
     {
-        if (fz != null)
+        if (csvLine != null)
         {
-            if (iColumnText >= 0 && lpszDisplayText != null)
+            if (iColumnIndex >= 0 && lpszDisplayText != null)
             {
-                abd(fz, iColumnText, lpszDisplayText);
+                CsvLineSetColumnText(csvLine, iColumnIndex, lpszDisplayText);
                 return 1;
             }
 
@@ -1212,12 +1212,12 @@ internal partial class Module1
 
     internal static unsafe void LCSV_Release()
     {
-        if (fz != null)
+        if (csvLine != null)
         {
-            TCsvLineW* line = fz;
-            CsvLineDestroy(fz);
+            TCsvLineW* line = csvLine;
+            CsvLineDestroy(csvLine);
             delete(line);
-            fz = null;
+            csvLine = null;
         }
     }
 
@@ -1241,16 +1241,16 @@ internal partial class Module1
     internal static unsafe CFileUtility.ENCODING_FORMAT DetectEncoding(byte* pbtBuffer, int iBytes)
     {
         CFileUtility.ENCODING_FORMAT result;
-        if (acc(pbtBuffer, iBytes) != 0)
+        if (IsAscii(pbtBuffer, iBytes) != 0)
         {
             result = CFileUtility.ENCODING_FORMAT.ENCODING_UTF8;
         }
         else if (iBytes >= 3 && *pbtBuffer == 239 && pbtBuffer[1] == 187 && pbtBuffer[2]
-            == 191 && acb(pbtBuffer, 3, iBytes - 3) != 0)
+            == 191 && IsUtf8(pbtBuffer, 3, iBytes - 3) != 0)
         {
             result = CFileUtility.ENCODING_FORMAT.ENCODING_UTF8N;
         }
-        else if (acb(pbtBuffer, 0, iBytes) != 0)
+        else if (IsUtf8(pbtBuffer, 0, iBytes) != 0)
         {
             result = CFileUtility.ENCODING_FORMAT.ENCODING_UTF8N;
         }
@@ -1363,7 +1363,7 @@ internal partial class Module1
         }
 
         int length = (int)(end - _Ptr);
-        return acs(t, _Ptr, (uint)length);
+        return StringAssign(t, _Ptr, (uint)length);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -1399,7 +1399,7 @@ internal partial class Module1
         }
 
         uint length = (uint)((int)((nint)((void*)end) - (nint)((void*)psz)) >> 1);
-        return adw((std.wstring*)t, 0u, (uint)(*(int*)((nint)((void*)t) + 16)), psz, length);
+        return WStringCompare((std.wstring*)t, 0u, (uint)(*(int*)((nint)((void*)t) + 16)), psz, length);
     }
 
     internal static unsafe int CStringFind(StdCString* t, char* pszSub, int iStart)
@@ -1496,7 +1496,7 @@ internal partial class Module1
 
     internal static unsafe StdCString* CStringTrim(StdCString* t)
     {
-        return adq(adr(t));
+        return CStringTrimRight(CStringTrimLeft(t));
     }
 
     internal static unsafe char* CStringGetBuffer(StdCString* t, int size)
@@ -1524,7 +1524,7 @@ internal partial class Module1
         }
 
         uint length = (uint)((int)((nint)((void*)end) - (nint)((void*)_Ptr)) >> 1);
-        return adu(t, _Off, _N0, _Ptr, length);
+        return WStringReplace(t, _Off, _N0, _Ptr, length);
     }
 
     internal static unsafe uint WStringReverseFind(std.wstring* t, char* _Ptr, uint _Off, uint _Count)
@@ -1571,7 +1571,7 @@ internal partial class Module1
                 }
             }
 
-            if ((nint)match == (nint)bbp(t))
+            if ((nint)match == (nint)WStringData(t))
             {
                 return uint.MaxValue;
             }
@@ -1608,7 +1608,7 @@ internal partial class Module1
         }
 
         uint length = (uint)((int)((nint)((void*)end) - (nint)((void*)buffer)) >> 1);
-        zt((std.wstring*)((nint)((void*)t) + 88), buffer, length);
+        AssignWString((std.wstring*)((nint)((void*)t) + 88), buffer, length);
         DeleteBuffer(buffer);
         return converted;
     }
@@ -1640,7 +1640,7 @@ internal partial class Module1
         }
 
         int length = (int)(end - buffer);
-        act((std.@string*)((nint)((void*)t) + 60), buffer, (uint)length);
+        StringAssign((std.@string*)((nint)((void*)t) + 60), buffer, (uint)length);
         DeleteBuffer(buffer);
         return converted;
     }
@@ -1673,7 +1673,7 @@ internal partial class Module1
         }
 
         uint length = (uint)((int)((nint)((void*)end) - (nint)((void*)buffer)) >> 1);
-        zt((std.wstring*)((nint)((void*)t) + 88), buffer, length);
+        AssignWString((std.wstring*)((nint)((void*)t) + 88), buffer, length);
         DeleteBuffer(buffer);
         return converted;
     }
@@ -1705,7 +1705,7 @@ internal partial class Module1
         }
 
         int length = (int)(end - buffer);
-        act((std.@string*)((nint)((void*)t) + 60), buffer, (uint)length);
+        StringAssign((std.@string*)((nint)((void*)t) + 60), buffer, (uint)length);
         DeleteBuffer(buffer);
         return converted;
     }
@@ -1781,7 +1781,7 @@ internal partial class Module1
 
     internal static unsafe void DecodingGetData(Decoding* t, byte** ppBuffer, uint* dwSize)
     {
-        aes(t, ppBuffer, dwSize);
+        DecodingDecode(t, ppBuffer, dwSize);
         uint size = (uint)(*(int*)dwSize);
         if (size > 0)
         {
@@ -1808,18 +1808,18 @@ internal partial class Module1
         }
 
         int length = (int)(end - data);
-        aex(t, (byte*)data, (uint)length);
+        EncodingEncode(t, (byte*)data, (uint)length);
         return (uint)(*(int*)((nint)((void*)t) + 44));
     }
 
     internal static unsafe void EncodingEncodeData(Encoding* t, byte* pFileData, uint dwFileSize)
     {
-        aex(t, pFileData, dwFileSize);
+        EncodingEncode(t, pFileData, dwFileSize);
     }
 
     internal static unsafe void RegisterAtExit()
     {
-        _atexit_m((delegate*<void>)(&agj));
+        _atexit_m((delegate*<void>)(&ReleaseAtExit));
     }
 
     internal static unsafe MultiContactVcard* LVCARD_NewMultiContactVcard()
@@ -1831,7 +1831,7 @@ internal partial class Module1
         {
             if (allocated != null)
             {
-                result = agq(allocated);
+                result = MultiContactConstruct(allocated);
             }
             else
             {
@@ -1853,14 +1853,14 @@ internal partial class Module1
 
     internal static void ThrowOutOfMemory()
     {
-        afa(-2147024882);
+        AtlThrow(-2147024882);
     }
 
     internal static void ThrowLastError()
     {
         uint error = GetLastError();
         uint hresult = (int)error > 0 ? ((error & 65535u) | 2147942400u) : error;
-        afa((int)hresult);
+        AtlThrow((int)hresult);
     }
 
     internal static unsafe int MultiContactCount(MultiContactVcardImpl* t)
@@ -1890,7 +1890,7 @@ internal partial class Module1
             nint index = ((nint)_Val - *(int*)t) >> 2;
             if ((int)last == (*(int*)((nint)((void*)t) + 8)))
             {
-                ahe(t, 1u);
+                CardVectorReserve(t, 1u);
             }
 
             vCardImpl** source = (vCardImpl**)((index * 4) + *(int*)t);
@@ -1923,7 +1923,7 @@ internal partial class Module1
 
         if ((int)last == (*(int*)((nint)((void*)t) + 8)))
         {
-            ahe(t, 1u);
+            CardVectorReserve(t, 1u);
         }
 
         vCardImpl** target;
@@ -1999,17 +1999,17 @@ internal partial class Module1
     {
         if (ppBuff == null)
         {
-            afa(-2147024809);
+            AtlThrow(-2147024809);
         }
 
         if (nLength < 0)
         {
-            afa(-2147024809);
+            AtlThrow(-2147024809);
         }
 
         if (pszFixedBuffer == null)
         {
-            afa(-2147024809);
+            AtlThrow(-2147024809);
         }
 
         uint current = (uint)(*(int*)ppBuff);
@@ -2020,7 +2020,7 @@ internal partial class Module1
                 sbyte* reallocated = (sbyte*)_recalloc((void*)current, (uint)nLength, 1u);
                 if (reallocated == null)
                 {
-                    afa(-2147024882);
+                    AtlThrow(-2147024882);
                 }
 
                 *ppBuff = reallocated;
@@ -2042,7 +2042,7 @@ internal partial class Module1
 
         if (*(int*)ppBuff == 0)
         {
-            afa(-2147024882);
+            AtlThrow(-2147024882);
         }
     }
 
@@ -2059,14 +2059,14 @@ internal partial class Module1
             return 0;
         }
 
-        return (aho((std.PairVector*)(*(int*)((nint)((void*)t) + 84)), keyName) != null) ? 1 : 0;
+        return (PairVectorFind((std.PairVector*)(*(int*)((nint)((void*)t) + 84)), keyName) != null) ? 1 : 0;
     }
 
     internal static unsafe char* TypeFactoryGetParam(TypeFactory* t, char* keyName)
     {
         if (keyName != null)
         {
-            NAME_VALUE_PAIR* pair = aho((std.PairVector*)(*(int*)((nint)((void*)t) + 84)), keyName);
+            NAME_VALUE_PAIR* pair = PairVectorFind((std.PairVector*)(*(int*)((nint)((void*)t) + 84)), keyName);
             if (pair != null)
             {
                 return (char*)((nint)((void*)pair) + 512);
@@ -2088,7 +2088,7 @@ internal partial class Module1
                 std.wstring* factoryString = (std.wstring*)((nint)((void*)t) + 28);
                 char* text = (*(uint*)((nint)((void*)factoryString) + 20) >= 8) ?
                     ((char**)factoryString)[0] : ((char*)factoryString);
-                item = ase(allocated, pTypeName, decodedValue, text);
+                item = ItemConstruct(allocated, pTypeName, decodedValue, text);
             }
             else
             {
@@ -2105,7 +2105,7 @@ internal partial class Module1
             }
         }
 
-        ahu(t, (vCardItem*)item);
+        TypeFactoryAddItem(t, (vCardItem*)item);
         return item;
     }
 
@@ -2128,7 +2128,7 @@ internal partial class Module1
             nint index = ((nint)_Val - *(int*)t) >> 2;
             if ((int)last == (*(int*)((nint)((void*)t) + 8)))
             {
-                aii(t, 1u);
+                PairVectorReserve(t, 1u);
             }
 
             NAME_VALUE_PAIR** source = (NAME_VALUE_PAIR**)((index * 4) + *(int*)t);
@@ -2162,7 +2162,7 @@ internal partial class Module1
 
         if ((int)last == (*(int*)((nint)((void*)t) + 8)))
         {
-            aii(t, 1u);
+            PairVectorReserve(t, 1u);
         }
 
         NAME_VALUE_PAIR** target;
@@ -2269,7 +2269,7 @@ internal partial class Module1
         }
 
         uint length = (uint)((int)((nint)((void*)end) - (nint)((void*)_Right)) >> 1);
-        return adw(_Left, 0u, (uint)(*(int*)((nint)((void*)_Left) + 16)), _Right, length) == 0;
+        return WStringCompare(_Left, 0u, (uint)(*(int*)((nint)((void*)_Left) + 16)), _Right, length) == 0;
     }
 
     internal static unsafe NAME_VALUE_PAIR** PairVectorUmove(std.PairVector* t, NAME_VALUE_PAIR** _First,
@@ -2281,7 +2281,7 @@ internal partial class Module1
 
     internal static unsafe std.wstring* WStringVectorUmove(std.WStringVector* t, std.wstring* _First, std.wstring* _Last, std.wstring* _Ptr)
     {
-        return aiy(_First, _Last, _Ptr, (std.WStringAllocator*)((nint)((void*)t) + 12), 0,
+        return WStringUninitializedMove(_First, _Last, _Ptr, (std.WStringAllocator*)((nint)((void*)t) + 12), 0,
             default(std._Nonscalar_ptr_iterator_tag));
     }
 
@@ -2527,7 +2527,7 @@ internal partial class Module1
             nint index = ((nint)_Val - *(int*)t) >> 2;
             if ((int)last == (*(int*)((nint)((void*)t) + 8)))
             {
-                aql(t, 1u);
+                ItemVectorReserve(t, 1u);
             }
 
             vCardItemImpl** source = (vCardItemImpl**)((index * 4) + *(int*)t);
@@ -2560,7 +2560,7 @@ internal partial class Module1
 
         if ((int)last == (*(int*)((nint)((void*)t) + 8)))
         {
-            aql(t, 1u);
+            ItemVectorReserve(t, 1u);
         }
 
         vCardItemImpl** target;
@@ -2611,7 +2611,7 @@ internal partial class Module1
             nint index = ((nint)_Val - *(int*)t) >> 2;
             if ((int)last == (*(int*)((nint)((void*)t) + 8)))
             {
-                aqm(t, 1u);
+                AddressVectorReserve(t, 1u);
             }
 
             vCardAddressImpl** source = (vCardAddressImpl**)((index * 4) + *(int*)t);
@@ -2644,7 +2644,7 @@ internal partial class Module1
 
         if ((int)last == (*(int*)((nint)((void*)t) + 8)))
         {
-            aqm(t, 1u);
+            AddressVectorReserve(t, 1u);
         }
 
         vCardAddressImpl** target;
@@ -2698,12 +2698,12 @@ internal partial class Module1
 
     internal static unsafe int PickFoldedLine(CStringLinePicker* linePicker, StdCString* szLine)
     {
-        if (aco(linePicker, szLine) == 0)
+        if (LinePickerPickLine(linePicker, szLine) == 0)
         {
             return 0;
         }
 
-        if (adg(szLine, ':', 0) > 0)
+        if (CStringFind(szLine, ':', 0) > 0)
         {
             LinePickerRewind(linePicker);
             return 0;
@@ -2717,7 +2717,7 @@ internal partial class Module1
         if (*(int*)t != 0)
         {
             ContainerBaseDestruct((std._Container_base0*)t);
-            arv((StdCString*)(*(int*)t), (StdCString*)(*(int*)((nint)((void*)t) + 4)),
+            CStringDestroyRange((StdCString*)(*(int*)t), (StdCString*)(*(int*)((nint)((void*)t) + 4)),
                 (std.CStringAllocator*)((nint)((void*)t) + 12), default(std._Nonscalar_ptr_iterator_tag));
             delete((void*)(*(int*)t));
         }
@@ -2753,20 +2753,20 @@ internal partial class Module1
             uint index = (uint)(int)(((nint)_Val - *(int*)t) >> 5);
             if ((int)last == (*(int*)((nint)((void*)t) + 8)))
             {
-                arm(t, 1u);
+                CStringVectorReserve(t, 1u);
             }
 
-            arr((std.CStringAllocator*)((nint)((void*)t) + 12), (StdCString*)(*(int*)((nint)((void*)t) + 4)), (StdCString*)((int)(index * 32) + (*(int*)t)));
+            CStringAllocatorConstruct((std.CStringAllocator*)((nint)((void*)t) + 12), (StdCString*)(*(int*)((nint)((void*)t) + 4)), (StdCString*)((int)(index * 32) + (*(int*)t)));
             *(int*)((nint)((void*)t) + 4) = (*(int*)((nint)((void*)t) + 4) + 32);
             return;
         }
 
         if ((int)last == (*(int*)((nint)((void*)t) + 8)))
         {
-            arm(t, 1u);
+            CStringVectorReserve(t, 1u);
         }
 
-        arw((StdCString*)(*(int*)((nint)((void*)t) + 4)), _Val);
+        CStringConstruct((StdCString*)(*(int*)((nint)((void*)t) + 4)), _Val);
         *(int*)((nint)((void*)t) + 4) = (*(int*)((nint)((void*)t) + 4) + 32);
     }
 
@@ -2835,24 +2835,24 @@ internal partial class Module1
         }
 
         uint length = (uint)((int)((nint)((void*)end) - (nint)((void*)_Right)) >> 1);
-        return adw(_Left, 0u, (uint)(*(int*)((nint)((void*)_Left) + 16)), _Right, length) != 0;
+        return WStringCompare(_Left, 0u, (uint)(*(int*)((nint)((void*)_Left) + 16)), _Right, length) != 0;
     }
 
     internal static unsafe void AllocWideBuffer(char** ppBuff, int nLength, char* pszFixedBuffer, int nFixedBufferLength)
     {
         if (ppBuff == null)
         {
-            afa(-2147024809);
+            AtlThrow(-2147024809);
         }
 
         if (nLength < 0)
         {
-            afa(-2147024809);
+            AtlThrow(-2147024809);
         }
 
         if (pszFixedBuffer == null)
         {
-            afa(-2147024809);
+            AtlThrow(-2147024809);
         }
 
         uint current = (uint)(*(int*)ppBuff);
@@ -2863,7 +2863,7 @@ internal partial class Module1
                 char* reallocated = (char*)_recalloc((void*)current, (uint)nLength, 2u);
                 if (reallocated == null)
                 {
-                    afa(-2147024882);
+                    AtlThrow(-2147024882);
                 }
 
                 *ppBuff = reallocated;
@@ -2885,13 +2885,13 @@ internal partial class Module1
 
         if (*(int*)ppBuff == 0)
         {
-            afa(-2147024882);
+            AtlThrow(-2147024882);
         }
     }
 
     internal static unsafe StdCString* CStringVectorUmove(std.CStringVector* t, StdCString* _First, StdCString* _Last, StdCString* _Ptr)
     {
-        return arx(_First, _Last, _Ptr, (std.CStringAllocator*)((nint)((void*)t) + 12), 0,
+        return CStringUninitializedMove(_First, _Last, _Ptr, (std.CStringAllocator*)((nint)((void*)t) + 12), 0,
             default(std._Nonscalar_ptr_iterator_tag));
     }
 
@@ -2902,19 +2902,19 @@ internal partial class Module1
             return 0;
         }
 
-        return (asj((std.PairVector*)(*(int*)((nint)((void*)t) + 144)), name) != null) ? 1 : 0;
+        return (PairVectorFind((std.PairVector*)(*(int*)((nint)((void*)t) + 144)), name) != null) ? 1 : 0;
     }
 
     internal static unsafe char* ItemGetParams(vCardItemImpl* t)
     {
-        return (char*)asi((std.PairVector*)(*(int*)((nint)((void*)t) + 144)));
+        return (char*)PairVectorJoin((std.PairVector*)(*(int*)((nint)((void*)t) + 144)));
     }
 
     internal static unsafe char* ItemGetParam(vCardItemImpl* t, char* name)
     {
         if (name != null)
         {
-            NAME_VALUE_PAIR* pair = asj((std.PairVector*)(*(int*)((nint)((void*)t) + 144)), name);
+            NAME_VALUE_PAIR* pair = PairVectorFind((std.PairVector*)(*(int*)((nint)((void*)t) + 144)), name);
             if (pair != null)
             {
                 return (char*)((nint)((void*)pair) + 512);
@@ -3002,14 +3002,14 @@ internal partial class Module1
             case 80:
                 return;
             case 12:
-                afa(-2147024882);
+                AtlThrow(-2147024882);
                 break;
             case 22:
             case 34:
-                afa(-2147024809);
+                AtlThrow(-2147024809);
                 break;
             default:
-                afa(-2147467259);
+                AtlThrow(-2147467259);
                 break;
         }
     }
@@ -3037,14 +3037,14 @@ internal partial class Module1
             case 80:
                 return;
             case 12:
-                afa(-2147024882);
+                AtlThrow(-2147024882);
                 break;
             case 22:
             case 34:
-                afa(-2147024809);
+                AtlThrow(-2147024809);
                 break;
             default:
-                afa(-2147467259);
+                AtlThrow(-2147467259);
                 break;
         }
     }
@@ -3200,7 +3200,7 @@ internal partial class Module1
         }
         else
         {
-            afa(-2147024362);
+            AtlThrow(-2147024362);
         }
 
         ATL._ATL_SAFE_ALLOCA_IMPL.CAtlSafeAllocBufferManager.CAtlSafeAllocBufferNode* node =
@@ -3219,7 +3219,7 @@ internal partial class Module1
     {
         if (nMinBufferLength < 0)
         {
-            afa(-2147024809);
+            AtlThrow(-2147024809);
         }
 
         ATL.CStringData* data = (ATL.CStringData*)(*(int*)t - 16);
@@ -3242,7 +3242,7 @@ internal partial class Module1
 
         if (*(int*)((nint)((void*)data) + 12) > 1)
         {
-            axq(t, nLength);
+            AtlStringFork(t, nLength);
             return;
         }
 
@@ -3259,7 +3259,7 @@ internal partial class Module1
                 newLength = nLength;
             }
 
-            axr(t, newLength);
+            AtlStringReallocate(t, newLength);
         }
     }
 
@@ -3420,7 +3420,7 @@ internal partial class Module1
             zoom = *(double*)((nint)((void*)t) + 520) + 1.0;
         }
 
-        ayt(t, *(tagSIZE*)((nint)((void*)t) + 536), *(tagSIZE*)((nint)((void*)t) + 528), zoom);
+        SetZoom(t, *(tagSIZE*)((nint)((void*)t) + 536), *(tagSIZE*)((nint)((void*)t) + 528), zoom);
         InvalidateRect((HWND__*)(*(int*)t), null, 1);
     }
 
@@ -3446,7 +3446,7 @@ internal partial class Module1
 
         if (!(zoom <= 1E-09))
         {
-            ayt(t, *(tagSIZE*)((nint)((void*)t) + 536), *(tagSIZE*)((nint)((void*)t) + 528), zoom);
+            SetZoom(t, *(tagSIZE*)((nint)((void*)t) + 536), *(tagSIZE*)((nint)((void*)t) + 528), zoom);
             InvalidateRect((HWND__*)(*(int*)t), null, 1);
         }
     }
@@ -3500,7 +3500,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool NeedsInitialization()
     {
-        if (azc() && !yn || azd() && !yp && ((int)__native_startup_state == 0))
+        if (HasPerProcessParts() && !perProcessInitialized || HasNativeInitializers() && !nativeInitialized && ((int)__native_startup_state == 0))
         {
             return true;
         }
@@ -3547,7 +3547,7 @@ internal partial class Module1
     internal unsafe static void InitializeDefaultAppDomain(CrtImplementationDetails.LanguageSupport* t)
     {
         GcRootAssign((gcroot*)t, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-        azf();
+        RunDefaultDomainCallback();
     }
 
     [DebuggerStepThrough]
@@ -3569,15 +3569,15 @@ internal partial class Module1
     internal unsafe static int UninitializeDefaultDomainCallback(void* cookie)
     {
         _exit_callback();
-        yn = false;
-        if (yt)
+        perProcessInitialized = false;
+        if (nativeRuntimeStarted)
         {
             _cexit();
             __native_startup_state = __enative_startup_state.__uninitialized;
-            yt = false;
+            nativeRuntimeStarted = false;
         }
 
-        yp = false;
+        nativeInitialized = false;
         return 0;
     }
 
@@ -3588,11 +3588,11 @@ internal partial class Module1
     {
         if (initialized != 0 && Interlocked.Exchange(ref uninitialized, 1) == 0)
         {
-            bool lastDomain = Interlocked.Decrement(ref yq) == 0;
+            bool lastDomain = Interlocked.Decrement(ref appDomainCount) == 0;
             _app_exit_callback();
             if (lastDomain)
             {
-                azw();
+                RunUninitializeDefaultDomainCallback();
             }
         }
     }
@@ -3604,11 +3604,11 @@ internal partial class Module1
     {
         try
         {
-            bool lastDomain = Interlocked.Decrement(ref yq) == 0;
+            bool lastDomain = Interlocked.Decrement(ref appDomainCount) == 0;
             RunAppExitCallbacks();
             if (lastDomain)
             {
-                azw();
+                RunUninitializeDefaultDomainCallback();
             }
         }
         catch (Exception nestedException)
@@ -3650,11 +3650,11 @@ internal partial class Module1
             }
             finally
             {
-                Interlocked.Increment(ref yq);
+                Interlocked.Increment(ref appDomainCount);
                 registered = true;
             }
 
-            azt(t);
+            InitializeModule(t);
         }
         catch (Exception ex)
         {
@@ -3696,11 +3696,11 @@ internal partial class Module1
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal unsafe static gcroot* GcRootAssign(gcroot* x, string t)
+    internal unsafe static gcroot* GcRootAssign(gcroot* t, string value)
     {
-        GCHandle handle = (GCHandle)new IntPtr(*(int*)x);
-        handle.Target = t;
-        return x;
+        GCHandle handle = (GCHandle)new IntPtr(*(int*)t);
+        handle.Target = value;
+        return t;
     }
 
     [SecuritySafeCritical]
@@ -3728,7 +3728,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool LockObjectExists()
     {
-        if (baj() == null)
+        if (GetLockObject() == null)
         {
             return false;
         }
@@ -3743,7 +3743,7 @@ internal partial class Module1
         if (!LockObjectExists())
         {
             lockHandle = null;
-            bai(new object());
+            SetLockObject(new object());
             lockRefCount = 0;
         }
         lockRefCount++;
@@ -3757,7 +3757,7 @@ internal partial class Module1
         bool result = false;
         if (LockObjectExists())
         {
-            Monitor.Enter(baj());
+            Monitor.Enter(GetLockObject());
             result = true;
         }
 
@@ -3772,7 +3772,7 @@ internal partial class Module1
         bool result = false;
         if (LockObjectExists())
         {
-            Monitor.Exit(baj());
+            Monitor.Exit(GetLockObject());
             result = true;
         }
 
@@ -3795,7 +3795,7 @@ internal partial class Module1
         lockRefCount--;
         if (lockRefCount == 0)
         {
-            bak();
+            FreeLockObject();
         }
     }
 
@@ -3873,9 +3873,9 @@ internal partial class Module1
         if (InitializeLock() == expected)
         {
             IntPtr hglobal = Marshal.AllocHGlobal(128);
-            yy = (delegate*<void>*)EncodePointer(hglobal.ToPointer());
-            yz = yy;
-            yx = 32u;
+            __onexitbegin_m = (delegate*<void>*)EncodePointer(hglobal.ToPointer());
+            __onexitend_m = __onexitbegin_m;
+            __exit_list_size_m = 32u;
             result = 1;
         }
 

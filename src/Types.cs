@@ -31,7 +31,7 @@ using System.Runtime.InteropServices;
 [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct vCardPhoto { }
 [StructLayout(LayoutKind.Sequential, Size = 192)] internal struct vCardPhotoImpl { }
 // +0 its HWND, +4 image path (wchar[258]), +520 zoom (double), +528 the image's size, +536 the client
-// area's (tagSIZE each: ayt(t, client area, image, zoom)), +544 the loaded GpImage*, +548 left, +552 top,
+// area's (tagSIZE each: SetZoom(t, client area, image, zoom)), +544 the loaded GpImage*, +548 left, +552 top,
 // +556 width, +560 height of the zoomed image in the client area, +564 the parent's HWND.
 [StructLayout(LayoutKind.Sequential, Size = 568)] internal struct ImageDisplayWnd { }
 [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct gcroot { }              // gcroot<String^>

@@ -6,7 +6,7 @@ using Xunit;
 // The string and vector rules, through the first commit's functions.
 public unsafe class StringTests
 {
-    internal static string Text(void* s) => new string(Module1.bbp((std.wstring*)s), 0, *(int*)((byte*)s + 16));
+    internal static string Text(void* s) => new string(Module1.WStringData((std.wstring*)s), 0, *(int*)((byte*)s + 16));
 
     internal static void Make(void* s, string text)
     {
@@ -32,7 +32,7 @@ public unsafe class StringTests
             Module1.CStringReplace(&s, three, comma);
             Assert.Equal(-1, Module1.CStringCompare(&s, abd));
             Assert.Equal(1, Module1.CStringCompare(&s, ab));
-            Assert.Equal(0, Module1.CStringCompare(&s, Module1.bbp((std.wstring*)&s)));
+            Assert.Equal(0, Module1.CStringCompare(&s, Module1.WStringData((std.wstring*)&s)));
         }
         Module1.ResetWString((std.wstring*)&s);
     }
@@ -67,9 +67,9 @@ public unsafe class StringTests
     {
         std.wstring s;
         Make(&s, "0123456");
-        Module1.OperatorPlusAssign(&s, Module1.bbp(&s) + 4);
+        Module1.OperatorPlusAssign(&s, Module1.WStringData(&s) + 4);
         Assert.Equal("0123456456", Text(&s));
-        Module1.AssignWString(&s, Module1.bbp(&s) + 7);
+        Module1.AssignWString(&s, Module1.WStringData(&s) + 7);
         Assert.Equal("456", Text(&s));
         Module1.ResetWString(&s);
 
@@ -93,7 +93,7 @@ public unsafe class StringTests
             Make(&column, "display text " + i);
             Make((byte*)&column + 28, "\"actual " + i + "\"");
             Module1.GridVectorPushBack((std.GridVector*)&line, &column);
-            Module1.aax(&column);
+            Module1.GridDestroy(&column);
         }
         Module1.GridVectorPushBack((std.GridVector*)&line, (TCsvGridW*)(*(int*)&line) + 1);
         Assert.Equal(6, Module1.CsvLineColumnCount(&line));
