@@ -1214,9 +1214,8 @@ internal partial class Module1
     {
         if (csvLine != null)
         {
-            TCsvLineW* line = csvLine;
             CsvLineDestroy(csvLine);
-            delete(line);
+            delete(csvLine);
             csvLine = null;
         }
     }
@@ -1504,7 +1503,7 @@ internal partial class Module1
         if ((*(int*)((nint)((void*)t) + 28)) == 0)
         {
             int count = size + 1;
-            uint bytes = ((uint)count <= 2147483647u) ? (uint)(count << 1) : uint.MaxValue;
+            uint bytes = ((uint)count <= int.MaxValue) ? (uint)(count << 1) : uint.MaxValue;
             *(int*)((nint)((void*)t) + 28) = (int)NewBuffer(bytes);
         }
 
@@ -1592,7 +1591,7 @@ internal partial class Module1
             *(sbyte**)((nint)((void*)t) + 4) : ((sbyte*)((nint)((void*)t) + 4));
         int converted = MultiByteToWideChar(65001u, 0u, source, sourceLength, null, 0);
         int count = converted + 1;
-        char* buffer = (char*)NewBuffer((uint)(((uint)count <= 2147483647u) ? (count << 1) : (-1)));
+        char* buffer = (char*)NewBuffer((uint)(((uint)count <= int.MaxValue) ? (count << 1) : (-1)));
         source = ((*(uint*)((nint)((void*)t) + 4 + 20)) >= 16) ?
             *(sbyte**)((nint)((void*)t) + 4) : ((sbyte*)((nint)((void*)t) + 4));
         MultiByteToWideChar(65001u, 0u, source, sourceLength, buffer, converted);
@@ -1657,7 +1656,7 @@ internal partial class Module1
             *(sbyte**)((nint)((void*)t) + 4) : ((sbyte*)((nint)((void*)t) + 4));
         int converted = MultiByteToWideChar(0u, 0u, source, sourceLength, null, 0);
         int count = converted + 1;
-        char* buffer = (char*)NewBuffer((uint)(((uint)count <= 2147483647u) ? (count << 1) : (-1)));
+        char* buffer = (char*)NewBuffer((uint)(((uint)count <= int.MaxValue) ? (count << 1) : (-1)));
         source = ((*(uint*)((nint)((void*)t) + 4 + 20)) >= 16) ?
             *(sbyte**)((nint)((void*)t) + 4) : ((sbyte*)((nint)((void*)t) + 4));
         MultiByteToWideChar(0u, 0u, source, sourceLength, buffer, converted);
@@ -1753,7 +1752,7 @@ internal partial class Module1
 
         int sourceLength = lstrlenA(psz) + 1;
         int required = MultiByteToWideChar(nConvertCodePage, 0u, psz, sourceLength, null, 0);
-        int bytes = ((uint)required <= 2147483647u) ? (required << 1) : (-1);
+        int bytes = ((uint)required <= int.MaxValue) ? (required << 1) : (-1);
         void* buffer = NewBuffer((uint)bytes);
         *(int*)t = (int)buffer;
         MultiByteToWideChar(nConvertCodePage, 0u, psz, sourceLength, (char*)buffer, required);
@@ -1782,10 +1781,10 @@ internal partial class Module1
     internal static unsafe void DecodingGetData(Decoding* t, byte** ppBuffer, uint* dwSize)
     {
         DecodingDecode(t, ppBuffer, dwSize);
-        uint size = (uint)(*(int*)dwSize);
+        uint size = *dwSize;
         if (size > 0)
         {
-            *(int*)dwSize = (int)(size - 1);
+            *dwSize = size - 1;
         }
     }
 
@@ -2048,7 +2047,7 @@ internal partial class Module1
 
     internal static unsafe vCardImpl** CardVectorUmove(std.CardVector* t, vCardImpl** _First, vCardImpl** _Last, vCardImpl** _Ptr)
     {
-        uint bytes = (uint)(int)((((nint)_Last - (nint)_First) >> 2) * 4);
+        uint bytes = (uint)((((nint)_Last - (nint)_First) >> 2) * 4);
         return (vCardImpl**)((nint)memmove(_Ptr, _First, bytes) + (int)bytes);
     }
 
@@ -2275,7 +2274,7 @@ internal partial class Module1
     internal static unsafe NAME_VALUE_PAIR** PairVectorUmove(std.PairVector* t, NAME_VALUE_PAIR** _First,
         NAME_VALUE_PAIR** _Last, NAME_VALUE_PAIR** _Ptr)
     {
-        uint bytes = (uint)(int)((((nint)_Last - (nint)_First) >> 2) * 4);
+        uint bytes = (uint)((((nint)_Last - (nint)_First) >> 2) * 4);
         return (NAME_VALUE_PAIR**)((nint)memmove(_Ptr, _First, bytes) + (int)bytes);
     }
 
@@ -2685,14 +2684,14 @@ internal partial class Module1
 
     internal static unsafe vCardItemImpl** ItemVectorUmove(std.ItemVector* t, vCardItemImpl** _First, vCardItemImpl** _Last, vCardItemImpl** _Ptr)
     {
-        uint bytes = (uint)(int)((((nint)_Last - (nint)_First) >> 2) * 4);
+        uint bytes = (uint)((((nint)_Last - (nint)_First) >> 2) * 4);
         return (vCardItemImpl**)((nint)memmove(_Ptr, _First, bytes) + (int)bytes);
     }
 
     internal static unsafe vCardAddressImpl** AddressVectorUmove(std.AddressVector* t, vCardAddressImpl** _First,
         vCardAddressImpl** _Last, vCardAddressImpl** _Ptr)
     {
-        uint bytes = (uint)(int)((((nint)_Last - (nint)_First) >> 2) * 4);
+        uint bytes = (uint)((((nint)_Last - (nint)_First) >> 2) * 4);
         return (vCardAddressImpl**)((nint)memmove(_Ptr, _First, bytes) + (int)bytes);
     }
 
@@ -2750,7 +2749,7 @@ internal partial class Module1
         bool inside = ((nuint)_Val < last) && ((uint)(*(int*)t) <= (nuint)_Val);
         if (inside)
         {
-            uint index = (uint)(int)(((nint)_Val - *(int*)t) >> 5);
+            uint index = (uint)(((nint)_Val - *(int*)t) >> 5);
             if ((int)last == (*(int*)((nint)((void*)t) + 8)))
             {
                 CStringVectorReserve(t, 1u);
@@ -3145,7 +3144,6 @@ internal partial class Module1
         uint bitmap = (uint)(*(int*)((nint)((void*)t) + 4));
         if (bitmap != 0)
         {
-            uint handle = bitmap;
             *(int*)((nint)((void*)t) + 4) = 0;
             *(int*)((nint)((void*)t) + 8) = 0;
             *(int*)((nint)((void*)t) + 12) = 0;
@@ -3156,7 +3154,7 @@ internal partial class Module1
             *(int*)((nint)((void*)t) + 36) = -1;
             *(sbyte*)((nint)((void*)t) + 29) = 0;
             *(sbyte*)((nint)((void*)t) + 28) = 0;
-            DeleteObject((void*)handle);
+            DeleteObject((void*)bitmap);
         }
     }
 
@@ -3270,7 +3268,7 @@ internal partial class Module1
             return -2147024362;
         }
 
-        *(int*)ptResult = (int)(tLeft + tRight);
+        *ptResult = tLeft + tRight;
         return 0;
     }
 
@@ -3485,14 +3483,13 @@ internal partial class Module1
     [SecuritySafeCritical]
     internal static unsafe Guid ToManagedGuid(_GUID* guid)
     {
-        Guid result = new Guid((uint)(*(int*)guid), *(ushort*)((nint)((void*)guid) + 4), *(ushort*)((nint)((void*)guid) + 6), *(byte*)((nint)((void*)guid) + 8), *(byte*)((nint)((void*)guid) + 9), *(byte*)((nint)((void*)guid) + 10), *(byte*)((nint)((void*)guid) + 11), *(byte*)((nint)((void*)guid) + 12), *(byte*)((nint)((void*)guid) + 13), *(byte*)((nint)((void*)guid) + 14), *(byte*)((nint)((void*)guid) + 15));
-        return result;
+        return new Guid((uint)(*(int*)guid), *(ushort*)((nint)((void*)guid) + 4), *(ushort*)((nint)((void*)guid) + 6), *(byte*)((nint)((void*)guid) + 8), *(byte*)((nint)((void*)guid) + 9), *(byte*)((nint)((void*)guid) + 10), *(byte*)((nint)((void*)guid) + 11), *(byte*)((nint)((void*)guid) + 12), *(byte*)((nint)((void*)guid) + 13), *(byte*)((nint)((void*)guid) + 14), *(byte*)((nint)((void*)guid) + 15));
     }
 
     [SecuritySafeCritical]
     internal unsafe static int DefaultDomainCallback(void* cookie)
     {
-        GC.KeepAlive((object)int.MaxValue);
+        GC.KeepAlive(int.MaxValue);
         return 0;
     }
 
@@ -3500,7 +3497,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool NeedsInitialization()
     {
-        if (HasPerProcessParts() && !perProcessInitialized || HasNativeInitializers() && !nativeInitialized && ((int)__native_startup_state == 0))
+        if (HasPerProcessParts() && !perProcessInitialized || HasNativeInitializers() && !nativeInitialized && __native_startup_state == __enative_startup_state.__uninitialized)
         {
             return true;
         }
@@ -3672,7 +3669,7 @@ internal partial class Module1
                 Cleanup(t, null);
             }
 
-            throw new CrtImplementationDetails.ModuleLoadException(GcRootGet((gcroot*)t), (Exception)null);
+            throw new CrtImplementationDetails.ModuleLoadException(GcRootGet((gcroot*)t), null);
         }
     }
 
@@ -3680,7 +3677,7 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal unsafe static gcroot* GcRootConstruct(gcroot* t)
     {
-        IntPtr handle = (IntPtr)GCHandle.Alloc((object)null);
+        IntPtr handle = (IntPtr)GCHandle.Alloc(null);
         *(int*)t = (int)handle.ToPointer();
         return t;
     }
@@ -3717,7 +3714,7 @@ internal partial class Module1
         if (lockHandle != null)
         {
             IntPtr address = new IntPtr(lockHandle);
-            return (ValueType)GCHandle.FromIntPtr(address);
+            return GCHandle.FromIntPtr(address);
         }
 
         return null;
@@ -3802,31 +3799,30 @@ internal partial class Module1
     [SecurityCritical]
     internal unsafe static int _atexit_helper(delegate*<void> func, uint* __pexit_list_size, void** __ponexitend_e, void** __ponexitbegin_e)
     {
-        bool expected = true;
         delegate*<void> registered = null;
         if (func == null)
         {
             return -1;
         }
 
-        if (EnterLock() == expected)
+        if (EnterLock())
         {
             try
             {
                 try
                 {
-                    void* begin = (delegate*<void>*)DecodePointer(*__ponexitbegin_e);
-                    void* end = (delegate*<void>*)DecodePointer(*__ponexitend_e);
-                    int usedBytes = (int)((nint)((void*)end) - (nint)((void*)begin));
-                    if ((uint)(*__pexit_list_size - 1) < ((uint)usedBytes >> 2))
+                    void* begin = DecodePointer(*__ponexitbegin_e);
+                    void* end = DecodePointer(*__ponexitend_e);
+                    int usedBytes = (int)((nint)end - (nint)begin);
+                    if (*__pexit_list_size - 1 < ((uint)usedBytes >> 2))
                     {
                         try
                         {
                             uint sizeBytes = *__pexit_list_size * 4;
                             uint growBytes = (sizeBytes < 2048u) ? sizeBytes : 2048u;
                             IntPtr reallocated = Marshal.ReAllocHGlobal(new IntPtr(begin), new IntPtr((int)(sizeBytes + growBytes)));
-                            end = (delegate*<void>*)((nint)reallocated.ToPointer() + usedBytes);
-                            begin = (delegate*<void>*)reallocated.ToPointer();
+                            end = (void*)((nint)reallocated.ToPointer() + usedBytes);
+                            begin = reallocated.ToPointer();
                             uint oldSize = *__pexit_list_size;
                             uint increment = (512u < oldSize) ? 512u : oldSize;
                             *__pexit_list_size = oldSize + increment;
@@ -3834,17 +3830,17 @@ internal partial class Module1
                         catch (OutOfMemoryException)
                         {
                             IntPtr reallocated = Marshal.ReAllocHGlobal(new IntPtr(begin), new IntPtr((int)(*__pexit_list_size * 4 + 16)));
-                            end = (delegate*<void>*)((nint)reallocated.ToPointer() - (nint)((void*)begin) + (nint)((void*)end));
-                            begin = (delegate*<void>*)reallocated.ToPointer();
+                            end = (void*)((nint)reallocated.ToPointer() - (nint)begin + (nint)end);
+                            begin = reallocated.ToPointer();
                             *__pexit_list_size = *__pexit_list_size + 4;
                         }
                     }
 
                     *(delegate*<void>*)end = func;
-                    end = (delegate*<void>*)((nint)((void*)end) + 4);
+                    end = (void*)((nint)end + 4);
                     registered = func;
-                    *__ponexitbegin_e = (delegate*<void>*)EncodePointer(begin);
-                    *__ponexitend_e = (delegate*<void>*)EncodePointer(end);
+                    *__ponexitbegin_e = EncodePointer(begin);
+                    *__ponexitend_e = EncodePointer(end);
                 }
                 catch (OutOfMemoryException)
                 {
@@ -3868,12 +3864,11 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal unsafe static int _initatexit_m()
     {
-        bool expected = true;
         int result = 0;
-        if (InitializeLock() == expected)
+        if (InitializeLock())
         {
             IntPtr hglobal = Marshal.AllocHGlobal(128);
-            __onexitbegin_m = (delegate*<void>*)EncodePointer(hglobal.ToPointer());
+            __onexitbegin_m = EncodePointer(hglobal.ToPointer());
             __onexitend_m = __onexitbegin_m;
             __exit_list_size_m = 32u;
             result = 1;
@@ -3886,11 +3881,10 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal unsafe static int _initatexit_app_domain()
     {
-        bool expected = true;
-        if (InitializeLock() == expected)
+        if (InitializeLock())
         {
             IntPtr hglobal = Marshal.AllocHGlobal(128);
-            __onexitbegin_app_domain = (delegate*<void>*)EncodePointer(hglobal.ToPointer());
+            __onexitbegin_app_domain = EncodePointer(hglobal.ToPointer());
             __onexitend_app_domain = __onexitbegin_app_domain;
             __exit_list_size_app_domain = 32u;
         }

@@ -48,15 +48,13 @@ namespace Elvidor.Sockets
         {
             // Clearing each field after closing makes repeated calls harmless and stops a later
             // Close or Dispose from closing the same handle twice.
-            uint socket = _socket;
-            if (socket != 0) {
-                NativeMethods.closesocket(socket);
+            if (_socket != 0) {
+                NativeMethods.closesocket(_socket);
                 _socket = 0;
             }
 
-            void* socketEvent = _socketEvent;
-            if (socketEvent != null) {
-                NativeMethods.CloseHandle(socketEvent);
+            if (_socketEvent != null) {
+                NativeMethods.CloseHandle(_socketEvent);
                 _socketEvent = null;
             }
         }
@@ -71,15 +69,13 @@ namespace Elvidor.Sockets
         //
         private void Release()
         {
-            uint socket = _socket;
-            if (socket != 0) {
-                NativeMethods.closesocket(socket);
+            if (_socket != 0) {
+                NativeMethods.closesocket(_socket);
                 _socket = 0;
             }
 
-            void* socketEvent = _socketEvent;
-            if (socketEvent != null) {
-                NativeMethods.CloseHandle(socketEvent);
+            if (_socketEvent != null) {
+                NativeMethods.CloseHandle(_socketEvent);
                 _socketEvent = null;
             }
         }
@@ -90,15 +86,13 @@ namespace Elvidor.Sockets
         {
             // Handles are closed only on explicit disposal.
             if (disposing) {
-                uint socket = _socket;
-                if (socket != 0) {
-                    NativeMethods.closesocket(socket);
+                if (_socket != 0) {
+                    NativeMethods.closesocket(_socket);
                     _socket = 0;
                 }
 
-                void* socketEvent = _socketEvent;
-                if (socketEvent != null) {
-                    NativeMethods.CloseHandle(socketEvent);
+                if (_socketEvent != null) {
+                    NativeMethods.CloseHandle(_socketEvent);
                     _socketEvent = null;
                 }
             }
