@@ -269,7 +269,7 @@ internal partial class Module1
         ResetWString((std.wstring*)((nint)((void*)t) + 28));
     }
 
-    // The capacity vector's _Reserve grows to so that _Count more elements fit: half as much again,
+    // The capacity a vector's _Reserve grows to so that _Count more elements fit: half as much again,
     // at least enough; 0 when they fit already.
     internal static unsafe uint VectorGrowTo(void* t, uint _Count, int size)
     {
